@@ -1,0 +1,48 @@
+namespace DorriRio.Scene.Entity
+{
+	public abstract class Entity : IEntity, System.IDisposable
+	{
+		public Scene ParentScene
+		{
+			get;
+			protected set;
+		}
+
+		/// <summary>
+		/// The finalizer calls Dispose, which removes the entity from ParentScene.
+		/// </summary>
+		~Entity()
+		{
+			Dispose();
+		}
+
+		public virtual void Reload() { }
+
+		public virtual void Dispose()
+		{
+			ParentScene.RemoveEntity(this);
+		}
+
+		public virtual void Setup(Scene parentScene, object data)
+		{
+			ParentScene = parentScene;
+		}
+
+		public virtual void Started() { }
+
+		/// <summary>
+		/// The game factory is tried first; if it returns no component, the class name is resolved
+		/// by reflection.
+		/// </summary>
+		public virtual IComponent SpawnComponent(Import.Component component)
+		{
+			IComponent outputComponent = Shared.GetObjectFromGame(((Import.Entity)component).ClassName) as IComponent;
+			if (outputComponent == null)
+			{
+				outputComponent = System.Activator.CreateInstance(System.Type.GetType(((Import.Entity)component).ClassName)) as IComponent;
+			}
+			outputComponent.Setup(this, component);
+			return outputComponent;
+		}
+	}
+}

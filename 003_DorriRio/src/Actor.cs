@@ -3,7 +3,7 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using ActorData = DorriRioImport.Actor;
+using ActorData = DorriRio.Import.Actor;
 
 namespace DorriRio
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using Microsoft.Xna.Framework;
 
-using ActorPhysicsData = DorriRioImport.ActorPhysics;
+using ActorPhysicsData = DorriRio.Import.ActorPhysics;
 
 namespace DorriRio
 {

@@ -3,7 +3,7 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using ActorPhysicsModelData = DorriRioImport.ActorPhysicsModel;
+using ActorPhysicsModelData = DorriRio.Import.ActorPhysicsModel;
 
 namespace DorriRio
 {

@@ -1,7 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using ActorStaticModelData = DorriRioImport.ActorStaticModel;
+using ActorStaticModelData = DorriRio.Import.ActorStaticModel;
 
 namespace DorriRio
 {

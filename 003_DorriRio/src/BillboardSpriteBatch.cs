@@ -3,7 +3,7 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using Particle = DorriRioImport.Particle;
+using Particle = DorriRio.Import.Particle;
 
 namespace DorriRio
 {

@@ -2,7 +2,7 @@ using System;
 
 using Microsoft.Xna.Framework;
 
-using Component = DorriRioImport.Component;
+using Component = DorriRio.Import.Component;
 
 namespace DorriRio
 {

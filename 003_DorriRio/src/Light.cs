@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using DorriRioImport;
+using DorriRio.Import;
 
 namespace DorriRio
 {
@@ -58,7 +58,7 @@ namespace DorriRio
             base.Setup(parentScene, data);
             // The data must be an import Light; anything else leaves lightData null and the next
             // line throws.
-            DorriRioImport.Light lightData = data as DorriRioImport.Light;
+            DorriRio.Import.Light lightData = data as DorriRio.Import.Light;
             // Colour is premultiplied by intensity, so an intensity of 2 doubles every channel.
             Color = lightData.Color.ToVector3() * lightData.Intensity;
             // Weights colour with the Rec. 709 luminance coefficients, so pure green scaled to 1

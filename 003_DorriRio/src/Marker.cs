@@ -9,7 +9,7 @@ namespace DorriRio {
     public class Marker : IComponent {
         public virtual void Setup(IEntity parentEntity, object data) {
             // data must be an import Marker, or the cast yields null and this throws.
-            Transform = (data as DorriRioImport.Marker).GetMatrix();
+            Transform = (data as DorriRio.Import.Marker).GetMatrix();
             Vector3 newlocation;
             // NearestTriangle is null when no triangle lies beneath or above the centre.
             NearestTriangle = parentEntity.GetParentScene().Navmesh.FindNearestTriangle(GetCenter(), out newlocation);

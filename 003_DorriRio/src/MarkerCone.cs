@@ -18,7 +18,7 @@ namespace DorriRio {
 
 
         public override void Setup(IEntity parentEntity, object data) {
-            DorriRioImport.MarkerCone markercone = data as DorriRioImport.MarkerCone;
+            DorriRio.Import.MarkerCone markercone = data as DorriRio.Import.MarkerCone;
             Radius = markercone.Radius;
             RadiusSquared = Radius * Radius;
             // SpotAngle keeps the sine of the configured angle in degrees, not an angle, and is

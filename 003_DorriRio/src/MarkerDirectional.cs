@@ -11,7 +11,7 @@ namespace DorriRio {
         /// Normal is set before base.Setup so derived Setup code sees it.
         /// </summary>
         public override void Setup(IEntity parentEntity, object data) {
-            Normal = (data as DorriRioImport.MarkerDirectional).GetNormal();
+            Normal = (data as DorriRio.Import.MarkerDirectional).GetNormal();
             base.Setup(parentEntity, data);
         }
     }

@@ -20,7 +20,7 @@ namespace DorriRio {
         /// Radii must be set before base.Setup for the GetInside check that follows.
         /// </summary>
         public override void Setup(IEntity parentEntity, object data) {
-            DorriRioImport.MarkerEllipsoid markerellipsoid = data as DorriRioImport.MarkerEllipsoid;
+            DorriRio.Import.MarkerEllipsoid markerellipsoid = data as DorriRio.Import.MarkerEllipsoid;
             RadiusN = markerellipsoid.RadiusN;
             RadiusP = markerellipsoid.RadiusP;
             base.Setup(parentEntity, data);

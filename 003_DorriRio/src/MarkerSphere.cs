@@ -16,7 +16,7 @@ namespace DorriRio {
         /// Radius has to be set before base.Setup, since GetInside below depends on it.
         /// </summary>
         public override void Setup(IEntity parentEntity, object data) {
-            DorriRioImport.MarkerSphere markersphere = data as DorriRioImport.MarkerSphere;
+            DorriRio.Import.MarkerSphere markersphere = data as DorriRio.Import.MarkerSphere;
             Radius = markersphere.Radius;
             RadiusSquared = Radius * Radius;
             base.Setup(parentEntity, data);

@@ -4,9 +4,9 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using SceneMaster = DorriRioImport.SceneMaster;
-using Export = DorriRioImport.Scene;
-using EntityData = DorriRioImport.Entity;
+using SceneMaster = DorriRio.Import.SceneMaster;
+using Export = DorriRio.Import.Scene;
+using EntityData = DorriRio.Import.Entity;
 
 namespace DorriRio
 {

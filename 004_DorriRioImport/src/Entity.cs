@@ -89,6 +89,7 @@ namespace DorriRio.Import
 	public class SceneMaster
 	{
 		public Color AmbientLight;
+		public Vector3 Gravity;
 		public string Navmesh;
 		public string Backdrop;
 		public List<string> Scenes;

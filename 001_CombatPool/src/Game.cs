@@ -85,6 +85,7 @@ namespace CombatPool
 				base.LoadContent();
 				
 				Settings.Settings.Current.Graphics.Apply (this);
+				Settings.Settings.Current.Audio.Apply ();
 				
 				// This must be preconfigured, as other things depend on it.
 				Root = new RootContainer ( new CombatPool.Menus.Home (this).Window );

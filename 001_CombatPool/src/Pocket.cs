@@ -4,13 +4,13 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 
 using DorriRio.Import;
+using Scene = DorriRio.Scene.Scene;
 
 using DorriRio.Scene;
 using DorriRio.Scene.Audio;
 using DorriRio.Scene.Entity.Marker;
 
 using DorriRio.Presentation.Theme;
-using DorriRio.Presentation.Particle;
 
 namespace CombatPool
 {

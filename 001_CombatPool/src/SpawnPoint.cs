@@ -3,6 +3,7 @@ using System;
 using Microsoft.Xna.Framework;
 
 using DorriRio.Import;
+using Scene = DorriRio.Scene.Scene;
 
 using DorriRio.Scene;
 using DorriRio.Scene.Entity;

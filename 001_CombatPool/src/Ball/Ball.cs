@@ -11,6 +11,8 @@ using DorriRio.Scene.Entity.Actor;
 using DorriRio.Scene.Entity.Marker;
 
 using DorriRio.Import;
+using Scene = DorriRio.Scene.Scene;
+using Attractor = DorriRio.Scene.Entity.Marker.Attractor;
 
 using CombatPool.Import;
 using CombatPool.GameState.Client;
@@ -357,15 +359,19 @@ namespace CombatPool.Ball
 			DeathParticle = Shared.Content.Load<Particle>("Ball/DeathParticle");
 		}
 		
+		// The Graphics menu's setting: Gameplay shows the indicating effects (muzzle, ricochet,
+		// death), On adds the atmospheric ones (exhaust, dirt).
+		protected static CombatPool.Settings.Graphics.ParticlesSetting Particles { get { return CombatPool.Settings.Settings.Current.Graphics.Particles; } }
+
 		public void DeathEffects()
 		{
 			new Handle.InstanceOneShot(Handle, DeathSound);
-			Shared.BillboardSpriteBatch.SpawnParticle(DeathParticle, Transform.Translation);
+			if (Particles != CombatPool.Settings.Graphics.ParticlesSetting.Off) Shared.BillboardSpriteBatch.SpawnParticle(DeathParticle, Transform.Translation);
 		}
 
 		protected void UpdateEffects(TimeSpan time)
 		{
-			if (Client.Dead) return;
+			if (Client.Dead || Particles != CombatPool.Settings.Graphics.ParticlesSetting.On) return;
 			EffectDelay -= time;
 			if (EffectDelay <= TimeSpan.Zero)
 			{
@@ -478,7 +484,7 @@ namespace CombatPool.Ball
 		protected void Shoot(Vector3 offset)
 		{
 			Vector3 muzzle = Vector3.Transform(offset, Transform);
-			try
+			if (Particles != CombatPool.Settings.Graphics.ParticlesSetting.Off) try
 			{
 				Shared.BillboardSpriteBatch.SpawnParticle(MuzzleFlashParticle, muzzle);
 				Shared.BillboardSpriteBatch.SpawnParticle(MuzzleSmokeParticle, muzzle);

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 
 using DorriRio.Scene;
-using DorriRio.Scene.Physics;
 using DorriRio.Scene.Entity;
 using DorriRio.Presentation.Theme;
 using DorriRio.Presentation.Container;
@@ -444,6 +443,13 @@ namespace CombatPool.GameState
 		
 		public override void Update(System.TimeSpan time)
 		{
+			// Spawns that found no free spawn point are tried again; one that fails again queues
+			// itself anew.
+			List<QueuedSpawn> queued = SpawnQueue;
+			SpawnQueue = new List<QueuedSpawn>();
+			foreach (QueuedSpawn spawn in queued)
+				Spawn(spawn.Client,spawn.Controller);
+			
 			foreach (Team team in Teams)
 			{
 				// Teams that had deaths are refilled before the clock is advanced.

@@ -28,8 +28,18 @@ namespace CombatPool.Menus
 		
 		protected readonly CombatPool.Settings.Audio Backup;
 		
+		/// <summary>
+		/// Writes the sliders into the current settings and makes them the volumes heard at once.
+		/// </summary>
 		public void AudioChanged(object caller,EventArgs e)
 		{
+			CombatPool.Settings.Audio audio = CombatPool.Settings.Settings.Current.Audio;
+			
+			audio.Master = Master.Value;
+			audio.Effects = Effects.Value;
+			audio.Music = Music.Value;
+			
+			audio.Apply();
 		}
 		
 		/// <summary>
@@ -39,6 +49,7 @@ namespace CombatPool.Menus
 		public void CancelButton(object caller,EventArgs e)
 		{
 			CombatPool.Settings.Settings.Current.Audio = Backup;
+			Backup.Apply();
 			
 			Close();
 		}
@@ -95,6 +106,9 @@ namespace CombatPool.Menus
 			
 			CombatPool.Settings.Graphics graphicssettings = CombatPool.Settings.Settings.Current.Graphics;
 			
+			Master.ValueChanged += AudioChanged;
+			Effects.ValueChanged += AudioChanged;
+			Music.ValueChanged += AudioChanged;
 			Save.Clicked += SaveButton;
 			Cancel.Clicked += CancelButton;
 			

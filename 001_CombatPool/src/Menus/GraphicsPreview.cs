@@ -12,6 +12,7 @@ using DorriRio.Presentation.Container.Wrapper;
 using DorriRio.Presentation.Container.Divider;
 using DorriRio.Presentation.Container.Constructs;
 using DorriRio.Presentation.Container.Transition;
+using Container = DorriRio.Presentation.Container.Container;
 
 namespace CombatPool.Menus
 {

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 
-using DorriRio.Presentation.Reaction;
 using DorriRio.Presentation.Theme;
 using DorriRio.Presentation.Container;
 

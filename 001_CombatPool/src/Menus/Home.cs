@@ -1,6 +1,7 @@
 using System;
 
 using DorriRio.Import;
+using Scene = DorriRio.Scene.Scene;
 
 using DorriRio.Scene;
 using DorriRio.Scene.Entity.Marker;
@@ -51,6 +52,9 @@ namespace CombatPool.Menus {
 		public void SettingsClicked(object caller, EventArgs e) {
 			new Settings(this);
 		}
+		public void QuitClicked(object caller, EventArgs e) {
+			Game.Exit();
+		}
 		
 		public Home(Game game) {
 			Game = game;
@@ -61,6 +65,7 @@ namespace CombatPool.Menus {
 			Settings = new Button("Settings");
 			Settings.Clicked += SettingsClicked;
 			Quit = new Button("Quit");
+			Quit.Clicked += QuitClicked;
 			new GridContainer.GridItem(Grid, new Microsoft.Xna.Framework.Rectangle(0, 0, 1, 1), Play);
 			new GridContainer.GridItem(Grid, new Microsoft.Xna.Framework.Rectangle(1, 0, 1, 1), Settings);
 			new GridContainer.GridItem(Grid, new Microsoft.Xna.Framework.Rectangle(2, 0, 1, 1), Quit);

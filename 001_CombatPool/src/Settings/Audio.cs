@@ -1,5 +1,8 @@
 using System;
 
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Media;
+
 namespace CombatPool.Settings {
 	/// <summary>
 	/// controls the audio levels for different groupings of sounds, and whether or not to play game sounds in stereo
@@ -73,6 +76,14 @@ namespace CombatPool.Settings {
 				throw new InvalidSettingsException("the music volume is below zero.  ");
 			if (Music > 1)
 				throw new InvalidSettingsException("the music volume is above one.  ");
+		}
+		
+		/// <summary>
+		/// sets the volumes heard: sound effects at master times effects, music at master times music
+		/// </summary>
+		public void Apply() {
+			SoundEffect.MasterVolume = Master * Effects;
+			MediaPlayer.Volume = Master * Music;
 		}
 		
 		/// <summary>

@@ -13,6 +13,14 @@ namespace CombatPool.Import
 		/// </summary>
 		Black = 0x01,
 		Red = 0x02,
-		Yellow = 0x04
+		Yellow = 0x04,
+		// The same values under the names that the match (two teams), the spawn points (no team)
+		// and the menu (cue, white and eight ball) use.
+		None = 0,
+		Green = Red,
+		Blue = Yellow,
+		Cue = Red,
+		White = Yellow,
+		Eight = Black
 	}
 }

@@ -8,6 +8,8 @@ namespace DorriRio.Presentation.Container.Divider
 		{
 			if (AResized) A.Resized(viewport);
 			if (BResized) B.Resized(viewport);
+			AResized = false;
+			BResized = false;
 			// B draws after A so it lies on top, and Click sends input only to B.
 			A.Draw(viewport);
 			B.Draw(viewport);
@@ -17,6 +19,8 @@ namespace DorriRio.Presentation.Container.Divider
 		{
 			A.Resized(viewport);
 			B.Resized(viewport);
+			AResized = false;
+			BResized = false;
 		}
 
 		public override void ChildChanged(Container child, Container to)

@@ -95,8 +95,8 @@ namespace DorriRio.Scene.Entity.Actor
 
                     ShadowVertices[shadow + 0].Position = offset + (-perpendicular + facing);
                     ShadowVertices[shadow + 1].Position = offset + (-perpendicular - vector);
-                    ShadowVertices[shadow + 2].Position = offset + (+perpendicular - vector);
-                    ShadowVertices[shadow + 3].Position = offset + (+perpendicular + facing);
+                    ShadowVertices[shadow + 2].Position = offset + (perpendicular - vector);
+                    ShadowVertices[shadow + 3].Position = offset + (perpendicular + facing);
 
                     // Shadow tint is 0.625 of the channel colour, so a brighter light casts a
                     // lighter shadow.

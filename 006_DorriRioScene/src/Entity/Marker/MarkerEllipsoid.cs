@@ -123,11 +123,11 @@ namespace DorriRio.Scene.Entity.Marker
             Vector3 difference2 = Center - start;
             float hypot = Vector3.Dot(normal, difference2);
 
-            // Uses the radius facing back along the ray for the far end and the radius facing
-            // forward for the near end.
-            if (hypot > length - GetRadiusFromNormal(-normal))
+            // The far end is checked against the radius facing forward along the ray, the near end
+            // against the radius facing back towards the start, the side the ray meets.
+            if (hypot > length - GetRadiusFromNormal(normal))
                 return null;
-            float fullRadius = GetRadiusFromNormal(normal);
+            float fullRadius = GetRadiusFromNormal(-normal);
             if (hypot < fullRadius)
                 return null;
 
@@ -143,8 +143,8 @@ namespace DorriRio.Scene.Entity.Marker
                 return null;
             fraction = (float)Math.Cos(MathHelper.PiOver2 * fraction);
 
-            hypot /= length;
             hypot -= fraction * fullRadius;
+            hypot /= length;
             if (hypot > 1.0f)
                 return null;
 

@@ -107,8 +107,8 @@ namespace DorriRio.Scene.Entity.Marker
 			// The closest approach is mapped onto a cosine, 1 at the centre and 0 at the rim.
 			fraction = (float)Math.Cos(MathHelper.PiOver2 * fraction);
 
-			hypot /= length;
 			hypot -= fraction * Radius;
+			hypot /= length;
 			if (hypot > 1.0f)
 				return null;
 

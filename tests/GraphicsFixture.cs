@@ -2,23 +2,26 @@ using System;
 using System.Collections.Concurrent;
 using System.Runtime.ExceptionServices;
 using System.Threading;
-using Microsoft.Xna.Framework;
 using Xunit;
-using DorriRio.Scene;
 
 namespace CombatPool.Tests
 {
 	/// <summary>
-	/// One hidden MonoGame game whose GraphicsDevice and content (the built Content/ folder) the
-	/// engine's Shared is set up with. OpenGL answers only on the thread that made its context, so
-	/// the game lives on a thread of its own and Run hands work to it. Needs an X display (Xvfb).
+	/// The game itself, started as Main starts it (its first frame loads the content, sets up the
+	/// engine's Shared and shows the Home menu), with the null sound device of stubs/alsa. OpenGL
+	/// answers only on the thread that made its context, so the game lives on a thread of its own
+	/// and Run hands work to it. Needs an X display (Xvfb).
 	/// </summary>
 	public class GraphicsFixture : IDisposable
 	{
 		readonly BlockingCollection<Action> Work = new BlockingCollection<Action>();
 		readonly Thread Owner;
 		Exception Failure;
-		public Game Game;
+		public CombatPool.Game Game;
+		/// <summary>
+		/// The window that the first frame put in Root: the Home menu of the start.
+		/// </summary>
+		public DorriRio.Presentation.Container.Container StartWindow;
 
 		public GraphicsFixture()
 		{
@@ -26,14 +29,9 @@ namespace CombatPool.Tests
 			{
 				try
 				{
-					Game = new Game();
-					new GraphicsDeviceManager(Game);
-					Game.Content.RootDirectory = "Content";
+					Game = new CombatPool.Game();
 					Game.RunOneFrame();
-					Shared.Content = Game.Content;
-					Shared.AtlasFilename = "Shared/ParticleAtlas";
-					Shared.ShadowFilename = "Shared/Shadow";
-					Shared.Device = Game.GraphicsDevice;
+					StartWindow = Game.Root.Child;
 				}
 				catch (Exception e)
 				{

@@ -10,14 +10,24 @@ using DorriRio.Presentation.Container.Wrapper;
 using DorriRio.Presentation.Controller;
 using DorriRio.Presentation.Theme;
 using UiContainer = DorriRio.Presentation.Container.Container;
+using UiTheme = DorriRio.Presentation.Theme.Theme;
 
 namespace CombatPool.Tests
 {
-	// The UI toolkit's rules, with a theme that has no textures, so no window is needed. One class,
-	// so the tests that set Theme.Current run one after another.
-	public class PresentationTests
+	// The UI toolkit's rules, with a theme that has no textures, so no window is needed. In the
+	// collection of the game, which draws with Theme.Current, so that the two take turns; the game's
+	// theme is put back after each test.
+	[Collection("Graphics")]
+	public class PresentationTests : IDisposable
 	{
-		class TestTheme : Theme
+		readonly UiTheme GameTheme = UiTheme.Current;
+
+		public void Dispose()
+		{
+			UiTheme.Current = GameTheme;
+		}
+
+		class TestTheme : UiTheme
 		{
 			protected override string Atlas { get { return null; } }
 			protected override string FontFile { get { return null; } }
@@ -64,7 +74,7 @@ namespace CombatPool.Tests
 
 		public PresentationTests()
 		{
-			Theme.Current = new TestTheme();
+			UiTheme.Current = new TestTheme();
 		}
 
 		static GameTime Elapsed(double seconds)
@@ -110,7 +120,7 @@ namespace CombatPool.Tests
 
 			// The frame's margins of 10 take no press.
 			var framed = new Probe();
-			var frame = new MenuSpriteContainer(Theme.Current.WindowBorder, framed);
+			var frame = new MenuSpriteContainer(UiTheme.Current.WindowBorder, framed);
 			Assert.Null(frame.Click(Window, new Point(5, 100)));
 			Assert.Same(framed, frame.Click(Window, new Point(10, 100)));
 		}

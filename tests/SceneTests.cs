@@ -12,9 +12,9 @@ using Data = DorriRio.Import;
 namespace CombatPool.Tests
 {
 	/// <summary>
-	/// The engine's scene on the built content. The Main Menu arena is a flat 120 by 80 navmesh at
-	/// height 0 whose two triangles meet on the diagonal z = -2x/3; its game entries (spawn points)
-	/// come from the game's factory, here a stand-in.
+	/// The engine's scene on the built content, with the game's factory for the game's entries. The
+	/// Main Menu arena is a flat 120 by 80 navmesh at height 0 whose two triangles meet on the
+	/// diagonal z = -2x/3.
 	/// </summary>
 	[Collection("Graphics")]
 	public class SceneTests
@@ -24,11 +24,6 @@ namespace CombatPool.Tests
 		public SceneTests(GraphicsFixture gpu)
 		{
 			Gpu = gpu;
-			Shared.GetObjectFromGame = name => name.StartsWith("CombatPool.") ? new GameEntry() : null;
-		}
-
-		class GameEntry : Entity
-		{
 		}
 
 		class Logger : Entity, IUpdatable
@@ -99,9 +94,11 @@ namespace CombatPool.Tests
 			{
 				Scene scene = new Scene("Arenas/Jack's Track/Master");
 				List<Data.Entity> entries = Shared.Content.Load<Data.Scene>("Arenas/Jack's Track/Scene").Entities;
-				// Game entries come from the game's factory, the rest are this engine's types by name.
-				Assert.Equal(entries.Select(e => e.ClassName.StartsWith("CombatPool.") ? typeof(GameEntry).FullName : e.ClassName),
-					scene.Entities.Select(e => e.GetType().FullName));
+				// Game entries come from the game's factory, the rest are this engine's types by name; a
+				// pocket adds its light and emitter.
+				Assert.Equal(entries.Select(e => e.ClassName),
+					scene.Entities.Where(e => !(e is Light || e is Emitter)).Select(e => e.GetType().FullName));
+				Assert.Contains(scene.Entities, e => e is CombatPool.Pocket);
 				Assert.Single(scene.Raycastables.OfType<RayBlocker>());
 				Assert.Equal(new Color(0x80, 0x80, 0x80).ToVector3(), scene.AmbientLight);
 				Assert.NotNull(scene.Navmesh.FindNearestTriangle(new Vector3(0, 5, 0), out _));

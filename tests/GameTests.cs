@@ -9,6 +9,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Media;
 using Xunit;
 using DorriRio.Presentation.Container.Divider;
+using DorriRio.Presentation.Container.Transition;
 using DorriRio.Presentation.Container.Wrapper;
 using DorriRio.Scene.Entity;
 using DorriRio.Scene.Entity.Marker;
@@ -42,16 +43,35 @@ namespace CombatPool.Tests
 				Game.RunOneFrame();
 		}
 
+		static bool Moving(DorriRio.Presentation.Container.Container container)
+		{
+			if (container is BufferTransition)
+				return true;
+			if (container is DividerContainer)
+				return Moving(((DividerContainer)container).A) || Moving(((DividerContainer)container).B);
+			return container is RootContainer && Moving(((RootContainer)container).Child);
+		}
+
+		/// <summary>
+		/// Presses, then lets the game run until the transitions that the press started are over.
+		/// </summary>
 		void Press(int x, int y)
 		{
 			Game.Root.Click(Game.GraphicsDevice.PresentationParameters.Bounds, new Point(x, y));
-			// Transitions take half a second, after the frame that a slow load fills.
-			Run(1.2);
+			Stopwatch watch = Stopwatch.StartNew();
+			do
+				Game.RunOneFrame();
+			while (Moving(Game.Root) && watch.Elapsed.TotalSeconds < 20);
 		}
+
+		static Home LastHome;
 
 		Home NewHome()
 		{
-			Home home = new Home(Game);
+			// The menu scene of the test before would go on updating with this one.
+			if (LastHome != null)
+				LastHome.SceneContainer.Scene.Dispose();
+			Home home = LastHome = new Home(Game);
 			Game.Root = new RootContainer(home.Window);
 			Run(0.2);
 			return home;

@@ -1,0 +1,212 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Xunit;
+using DorriRio.Presentation.Container.Divider;
+using DorriRio.Presentation.Container.Text;
+using DorriRio.Presentation.Container.Wrapper;
+using CombatPool.Ball;
+using CombatPool.GameState;
+using CombatPool.GameState.Client;
+using CombatPool.Import;
+
+namespace CombatPool.Tests
+{
+	/// <summary>
+	/// A Play Demo match on Jack's Track, and the AI's rules. Green spawns at z = 30 facing -z, blue
+	/// at z = -30 facing +z; the wall stands at x -4..4, z -1..1.
+	/// </summary>
+	[Collection("Graphics")]
+	public class MatchTests
+	{
+		readonly GraphicsFixture Gpu;
+		CombatPool.Game Game { get { return Gpu.Game; } }
+
+		public MatchTests(GraphicsFixture gpu)
+		{
+			Gpu = gpu;
+		}
+
+		/// <summary>
+		/// The player's client, counting the shots that land on its ball.
+		/// </summary>
+		class Witness : LocalClient
+		{
+			public int Shots;
+
+			public override void Shot(CombatPool.Ball.Ball by, Vector3 normal)
+			{
+				Shots++;
+				base.Shot(by, normal);
+			}
+		}
+
+		void Run(double seconds)
+		{
+			Stopwatch watch = Stopwatch.StartNew();
+			while (watch.Elapsed.TotalSeconds < seconds)
+				Game.RunOneFrame();
+		}
+
+		static byte Reserve(LocalGameState match, BallTeam team)
+		{
+			byte alive, dead, reserve;
+			bool contains;
+			match.GetTeamStatistics(team, out alive, out dead, out reserve, out contains, null);
+			return reserve;
+		}
+
+		[Fact]
+		public void AIPlaysShotsLandAndAPocketedBallRespawnsFromItsReserves()
+		{
+			Gpu.Run(() =>
+			{
+				Witness player = new Witness();
+				LocalGameState match = new LocalGameState("Arenas/Jack's Track/Master", new Ruleset(), new List<Client> { player });
+				Game.GameState = match;
+				Game.Root = new RootContainer(match.Window);
+				var starts = match.Balls.Cast<CombatPool.Ball.Ball>().ToDictionary(ball => ball, ball => ball.Transform.Translation);
+				Run(8);
+				Assert.True(player.Shots > 0);
+				Assert.Contains(starts, start => start.Key != player.Ball && Vector3.Distance(start.Key.Transform.Translation, start.Value) > 2);
+
+				byte reserve = Reserve(match, BallTeam.Green);
+				Carry(player.Ball, match.Scene.Entities.OfType<Pocket>().First().GetFalloff().Center);
+				while (player.Ball != null)
+					Game.RunOneFrame();
+				// Sunk: the viewport waits with the spectator's view until the ball is back.
+				var waiting = (StackContainer)match.Window.Items[0].Child;
+				Assert.IsType<SingleTextContainer>(waiting.B);
+				Assert.Same(match.Spectator, ((DorriRio.Scene.Container)waiting.A).Viewpoint);
+				Run(0.5);
+				Assert.False(player.Dead);
+				Assert.Same(player.Ball, ((DorriRio.Scene.Container)((StackContainer)match.Window.Items[0].Child).A).Viewpoint);
+				Assert.True(Reserve(match, BallTeam.Green) < reserve);
+				Game.GameState = null;
+				match.Scene.Dispose();
+			});
+		}
+
+		/// <summary>
+		/// Carries a ball to a place in short steps, so that it walks the navmesh there as if it drove.
+		/// </summary>
+		static void Carry(CombatPool.Ball.Ball ball, Vector3 to)
+		{
+			IBallController controller = ball.Controller;
+			ball.Controller = new DummyController();
+			Vector3 from = ball.Transform.Translation;
+			for (int i = 1; i <= 50; i++)
+			{
+				ball.Transform.Translation = Vector3.Lerp(from, to, i / 50f);
+				ball.Update(TimeSpan.FromMilliseconds(1));
+			}
+			ball.Controller = controller;
+		}
+
+		/// <summary>
+		/// One AI ball a team; the green one stands at its spawn point facing -z, on the open floor.
+		/// </summary>
+		static LocalGameState Duel(out CombatPool.Ball.Ball green, out CombatPool.Ball.Ball blue)
+		{
+			LocalGameState match = new LocalGameState("Arenas/Jack's Track/Master", new Ruleset(1, 1, 1, 5, 0, true, false), new List<Client>());
+			var balls = match.Balls.Cast<CombatPool.Ball.Ball>().ToList();
+			green = balls.Single(ball => ball.Team == BallTeam.Green);
+			blue = balls.Single(ball => ball.Team == BallTeam.Blue);
+			return match;
+		}
+
+		[Fact]
+		public void AIAttacksAnEnemyInItsFieldOfViewAndTurnsOnAShooterBehindIt()
+		{
+			Gpu.Run(() =>
+			{
+				CombatPool.Ball.Ball green, blue;
+				LocalGameState match = Duel(out green, out blue);
+				Vector3 at = green.Transform.Translation;
+				BallControllerAI ai = new BallControllerAI(green, match);
+
+				// Far ahead and to the left: closes in, turning left; near: holds.
+				Carry(blue, at + new Vector3(-5, 0, -40));
+				ai.Update(TimeSpan.FromSeconds(0.1));
+				Assert.Equal(1, ai.GetAccelerator());
+				Assert.InRange(ai.GetSteering(), 0.05f, 0.25f);
+				Carry(blue, at + new Vector3(0, 0, -10));
+				ai.Update(TimeSpan.FromSeconds(0.1));
+				Assert.Equal(0, ai.GetAccelerator());
+
+				// Behind it and unseen, the enemy is no target; once it shoots, it is; a teammate's
+				// shot is not answered.
+				ai = new BallControllerAI(green, match);
+				Carry(blue, at + new Vector3(0, 0, 8));
+				ai.Update(TimeSpan.FromSeconds(0.1));
+				Assert.Equal(0.6f, ai.GetAccelerator());
+				ai.ShotBy(green);
+				ai.Update(TimeSpan.FromSeconds(0.1));
+				Assert.Equal(0.6f, ai.GetAccelerator());
+				ai.ShotBy(blue);
+				ai.Update(TimeSpan.FromSeconds(0.1));
+				Assert.Equal(0, ai.GetAccelerator());
+				Assert.Equal(0.25f, Math.Abs(ai.GetSteering()));
+				match.Scene.Dispose();
+			});
+		}
+
+		[Fact]
+		public void AIFiresOnlyAfterHesitatingWithItsGunOnAnEnemy()
+		{
+			Gpu.Run(() =>
+			{
+				CombatPool.Ball.Ball green, blue;
+				LocalGameState match = Duel(out green, out blue);
+				BallControllerAI ai = (BallControllerAI)green.Controller;
+				blue.Controller = new DummyController();
+				Carry(blue, green.Transform.Translation + new Vector3(0, 0, -15));
+				TimeSpan step = TimeSpan.FromSeconds(0.1);
+				match.Scene.Update(step);
+				Assert.Same(blue, green.AimTarget);
+				for (int i = 0; i < 10; i++)
+				{
+					match.Scene.Update(step);
+					Assert.False(ai.GetShooting());
+				}
+				for (int i = 0; i < 3; i++)
+					match.Scene.Update(step);
+				Assert.True(ai.GetShooting());
+
+				// Off target, the count starts again.
+				Carry(blue, green.Transform.Translation + new Vector3(20, 0, 8));
+				match.Scene.Update(step);
+				Assert.False(ai.GetShooting());
+				match.Scene.Dispose();
+			});
+		}
+
+		[Fact]
+		public void AIWandersOnToANeighbouringTriangleNeverStraightBack()
+		{
+			Gpu.Run(() =>
+			{
+				CombatPool.Ball.Ball green, blue;
+				LocalGameState match = Duel(out green, out blue);
+				// No enemy left to attack.
+				blue.Client.Died();
+				BallControllerAI ai = (BallControllerAI)green.Controller;
+				DorriRio.Scene.NavmeshTriangle previous = null;
+				// A few triangles only: the pockets in the far corners stay out of reach.
+				for (int i = 0; i < 4; i++)
+				{
+					DorriRio.Scene.NavmeshTriangle start = green.NavmeshTriangle;
+					for (int j = 0; j < 400 && green.NavmeshTriangle == start; j++)
+						green.Update(TimeSpan.FromSeconds(0.05));
+					Assert.Equal(0.6f, ai.GetAccelerator());
+					Assert.Contains(green.NavmeshTriangle, start.Neighbours);
+					Assert.NotSame(previous, green.NavmeshTriangle);
+					previous = start;
+				}
+				match.Scene.Dispose();
+			});
+		}
+	}
+}

@@ -33,16 +33,6 @@ namespace CombatPool.Tests
 			Gpu = gpu;
 		}
 
-		/// <summary>
-		/// Lets the game run its own frames for a while, so that transitions finish and cameras move.
-		/// </summary>
-		void Run(double seconds)
-		{
-			Stopwatch watch = Stopwatch.StartNew();
-			while (watch.Elapsed.TotalSeconds < seconds)
-				Game.RunOneFrame();
-		}
-
 		static bool Moving(DorriRio.Presentation.Container.Container container)
 		{
 			if (container is BufferTransition)
@@ -73,7 +63,7 @@ namespace CombatPool.Tests
 				LastHome.SceneContainer.Scene.Dispose();
 			Home home = LastHome = new Home(Game);
 			Game.Root = new RootContainer(home.Window);
-			Run(0.2);
+			Gpu.Frames(0.2);
 			return home;
 		}
 
@@ -125,7 +115,7 @@ namespace CombatPool.Tests
 
 				Home home = NewHome();
 				float title = Distance(home, "Title");
-				Run(1);
+				Gpu.Frames(1);
 				Assert.True(Distance(home, "Title") < title);
 			});
 		}
@@ -140,7 +130,7 @@ namespace CombatPool.Tests
 				Press(400, 370);
 				Assert.IsType<SideBySideContainer>(home.Window.B);
 				float options = Distance(home, "Options");
-				Run(0.5);
+				Gpu.Frames(0.5);
 				Assert.True(Distance(home, "Options") < options);
 
 				CombatPool.Settings.Settings.Current.Graphics.Filtering = true;

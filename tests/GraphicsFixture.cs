@@ -72,6 +72,17 @@ namespace CombatPool.Tests
 				ExceptionDispatchInfo.Capture(thrown).Throw();
 		}
 
+		/// <summary>
+		/// Lets the game run its own frames for a while (on the game's thread, inside Run), so that
+		/// transitions finish, cameras move and balls play.
+		/// </summary>
+		public void Frames(double seconds)
+		{
+			System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+			while (watch.Elapsed.TotalSeconds < seconds)
+				Game.RunOneFrame();
+		}
+
 		public void Dispose()
 		{
 			Work.CompleteAdding();

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Xunit;
@@ -43,13 +42,6 @@ namespace CombatPool.Tests
 			}
 		}
 
-		void Run(double seconds)
-		{
-			Stopwatch watch = Stopwatch.StartNew();
-			while (watch.Elapsed.TotalSeconds < seconds)
-				Game.RunOneFrame();
-		}
-
 		static byte Reserve(LocalGameState match, BallTeam team)
 		{
 			byte alive, dead, reserve;
@@ -68,7 +60,7 @@ namespace CombatPool.Tests
 				Game.GameState = match;
 				Game.Root = new RootContainer(match.Window);
 				var starts = match.Balls.Cast<CombatPool.Ball.Ball>().ToDictionary(ball => ball, ball => ball.Transform.Translation);
-				Run(8);
+				Gpu.Frames(8);
 				Assert.True(player.Shots > 0);
 				Assert.Contains(starts, start => start.Key != player.Ball && Vector3.Distance(start.Key.Transform.Translation, start.Value) > 2);
 
@@ -80,7 +72,7 @@ namespace CombatPool.Tests
 				var waiting = (StackContainer)match.Window.Items[0].Child;
 				Assert.IsType<SingleTextContainer>(waiting.B);
 				Assert.Same(match.Spectator, ((DorriRio.Scene.Container)waiting.A).Viewpoint);
-				Run(0.5);
+				Gpu.Frames(0.5);
 				Assert.False(player.Dead);
 				Assert.Same(player.Ball, ((DorriRio.Scene.Container)((StackContainer)match.Window.Items[0].Child).A).Viewpoint);
 				Assert.True(Reserve(match, BallTeam.Green) < reserve);

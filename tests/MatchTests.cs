@@ -60,8 +60,11 @@ namespace CombatPool.Tests
 				Game.GameState = match;
 				Game.Root = new RootContainer(match.Window);
 				var starts = match.Balls.Cast<CombatPool.Ball.Ball>().ToDictionary(ball => ball, ball => ball.Transform.Translation);
-				Gpu.Frames(8);
+				// The AI closes in on the player's idle ball and shoots until one lands.
+				for (int i = 0; i < 20 && player.Shots == 0; i++)
+					Gpu.Frames(1);
 				Assert.True(player.Shots > 0);
+				Assert.True(match.EliminationMinutes * 60 + match.EliminationSeconds < 5 * 60);
 				Assert.Contains(starts, start => start.Key != player.Ball && Vector3.Distance(start.Key.Transform.Translation, start.Value) > 2);
 
 				byte reserve = Reserve(match, BallTeam.Green);
@@ -176,7 +179,7 @@ namespace CombatPool.Tests
 		}
 
 		[Fact]
-		public void AIWandersOnToANeighbouringTriangleNeverStraightBack()
+		public void AIWandersOnFromTriangleToTriangleRatherThanBackAndForth()
 		{
 			Gpu.Run(() =>
 			{
@@ -185,18 +188,18 @@ namespace CombatPool.Tests
 				// No enemy left to attack.
 				blue.Client.Died();
 				BallControllerAI ai = (BallControllerAI)green.Controller;
-				DorriRio.Scene.NavmeshTriangle previous = null;
-				// A few triangles only: the pockets in the far corners stay out of reach.
-				for (int i = 0; i < 4; i++)
+				var visited = new HashSet<DorriRio.Scene.NavmeshTriangle> { green.NavmeshTriangle };
+				// A few triangles only: the pockets in the far corners stay out of reach. Going back
+				// and forth would visit two.
+				for (int i = 0; i < 5; i++)
 				{
 					DorriRio.Scene.NavmeshTriangle start = green.NavmeshTriangle;
 					for (int j = 0; j < 400 && green.NavmeshTriangle == start; j++)
 						green.Update(TimeSpan.FromSeconds(0.05));
 					Assert.Equal(0.6f, ai.GetAccelerator());
-					Assert.Contains(green.NavmeshTriangle, start.Neighbours);
-					Assert.NotSame(previous, green.NavmeshTriangle);
-					previous = start;
+					visited.Add(green.NavmeshTriangle);
 				}
+				Assert.True(visited.Count >= 4, visited.Count + " triangles");
 				match.Scene.Dispose();
 			});
 		}

@@ -84,6 +84,54 @@ namespace CombatPool.Tests
 			});
 		}
 
+		[Fact]
+		public void ASpawnThatFindsNoFreePointWaitsAndIsTriedAgain()
+		{
+			Gpu.Run(() =>
+			{
+				LocalClient player = new LocalClient();
+				LocalGameState match = new LocalGameState("Arenas/Jack's Track/Master", new Ruleset(), new List<Client> { player });
+				// Sunk at once: its team's three points were all taken a moment ago.
+				player.Died();
+				player.Destroyed();
+				match.Update(TimeSpan.FromSeconds(0.1));
+				Assert.Null(player.Ball);
+				match.Scene.Update(TimeSpan.FromSeconds(1));
+				match.Update(TimeSpan.FromSeconds(0.1));
+				Assert.NotNull(player.Ball);
+				match.Scene.Dispose();
+			});
+		}
+
+		static int Particles()
+		{
+			return DorriRio.Scene.Shared.BillboardSpriteBatch.Pool.Count(particle => particle.Life >= 0);
+		}
+
+		[Fact]
+		public void TheBallsParticlesFollowTheGraphicsSetting()
+		{
+			Gpu.Run(() =>
+			{
+				LocalGameState match = new LocalGameState("Arenas/Jack's Track/Master", new Ruleset(), new List<Client>());
+				var balls = match.Balls.Cast<CombatPool.Ball.Ball>().ToList();
+				var graphics = CombatPool.Settings.Settings.Current.Graphics;
+				var expected = new[] { new[] { 0, 0 }, new[] { 0, 1 }, new[] { 2, 3 } };
+				var settings = new[] { CombatPool.Settings.Graphics.ParticlesSetting.Off, CombatPool.Settings.Graphics.ParticlesSetting.Gameplay, CombatPool.Settings.Graphics.ParticlesSetting.On };
+				for (int i = 0; i < 3; i++)
+				{
+					graphics.Particles = settings[i];
+					DorriRio.Scene.Shared.BillboardSpriteBatch.UpdateParticles(TimeSpan.FromHours(1));
+					// Driving leaves exhaust and dirt; dying, the death's burst.
+					balls[i].Update(TimeSpan.FromSeconds(0.1));
+					Assert.Equal(expected[i][0], Particles());
+					balls[i].Client.Died();
+					Assert.Equal(expected[i][1], Particles());
+				}
+				match.Scene.Dispose();
+			});
+		}
+
 		/// <summary>
 		/// Carries a ball to a place in short steps, so that it walks the navmesh there as if it drove.
 		/// </summary>

@@ -115,7 +115,7 @@ namespace CombatPool.Tests
 			});
 		}
 
-		static void Statistics(LocalGameState match, BallTeam team, out byte alive, out byte reserve)
+		internal static void Statistics(LocalGameState match, BallTeam team, out byte alive, out byte reserve)
 		{
 			byte dead;
 			bool contains;

@@ -90,11 +90,6 @@ namespace CombatPool.Tests
 						store.DeleteFile("Settings");
 		}
 
-		static void Forget()
-		{
-			ForgetSettings(true);
-		}
-
 		class SettingsReset : CombatPool.Settings.Settings
 		{
 			public static void Forget() { _Current = null; }
@@ -125,7 +120,7 @@ namespace CombatPool.Tests
 		{
 			Gpu.Run(() =>
 			{
-				Forget();
+				ForgetSettings(true);
 				Home home = NewHome();
 				Press(400, 370);
 				Assert.IsType<SideBySideContainer>(home.Window.B);
@@ -140,7 +135,7 @@ namespace CombatPool.Tests
 				Assert.False(CombatPool.Settings.Settings.Current.Changed);
 				ForgetSettings(false);
 				Assert.True(CombatPool.Settings.Settings.Current.Graphics.Filtering);
-				Forget();
+				ForgetSettings(true);
 			});
 		}
 
@@ -149,7 +144,7 @@ namespace CombatPool.Tests
 		{
 			Gpu.Run(() =>
 			{
-				Forget();
+				ForgetSettings(true);
 				var graphics = CombatPool.Settings.Settings.Current.Graphics;
 				Home home = NewHome();
 				Press(400, 370);
@@ -172,7 +167,7 @@ namespace CombatPool.Tests
 				Press(490, 390);
 				Assert.Equal(CombatPool.Settings.Graphics.ParticlesSetting.Off, CombatPool.Settings.Settings.Current.Graphics.Particles);
 				Assert.True(CombatPool.Settings.Settings.Current.Changed);
-				Forget();
+				ForgetSettings(true);
 			});
 		}
 
@@ -181,7 +176,7 @@ namespace CombatPool.Tests
 		{
 			Gpu.Run(() =>
 			{
-				Forget();
+				ForgetSettings(true);
 				NewHome();
 				Press(400, 370);
 				Press(600, 290);
@@ -196,7 +191,7 @@ namespace CombatPool.Tests
 				Assert.Equal(1, CombatPool.Settings.Settings.Current.Audio.Master);
 				Assert.Equal(1, SoundEffect.MasterVolume);
 				Assert.Equal(1, MediaPlayer.Volume, 3);
-				Forget();
+				ForgetSettings(true);
 			});
 		}
 
@@ -205,7 +200,7 @@ namespace CombatPool.Tests
 		{
 			Gpu.Run(() =>
 			{
-				Forget();
+				ForgetSettings(true);
 				CombatPool.Settings.Settings.Current.Audio.Music = 3;
 				CombatPool.Settings.Settings.Current.Changed = true;
 				CombatPool.Settings.Settings.Current.CheckChanged();

@@ -42,14 +42,6 @@ namespace CombatPool.Tests
 			}
 		}
 
-		static byte Reserve(LocalGameState match, BallTeam team)
-		{
-			byte alive, dead, reserve;
-			bool contains;
-			match.GetTeamStatistics(team, out alive, out dead, out reserve, out contains, null);
-			return reserve;
-		}
-
 		[Fact]
 		public void AIPlaysShotsLandAndAPocketedBallRespawnsFromItsReserves()
 		{
@@ -67,7 +59,8 @@ namespace CombatPool.Tests
 				Assert.True(match.EliminationMinutes * 60 + match.EliminationSeconds < 5 * 60);
 				Assert.Contains(starts, start => start.Key != player.Ball && Vector3.Distance(start.Key.Transform.Translation, start.Value) > 2);
 
-				byte reserve = Reserve(match, BallTeam.Green);
+				byte alive, reserve, after;
+				GameRuleTests.Statistics(match, BallTeam.Green, out alive, out reserve);
 				Carry(player.Ball, match.Scene.Entities.OfType<Pocket>().First().GetFalloff().Center);
 				while (player.Ball != null)
 					Game.RunOneFrame();
@@ -78,7 +71,8 @@ namespace CombatPool.Tests
 				Gpu.Frames(0.5);
 				Assert.False(player.Dead);
 				Assert.Same(player.Ball, ((DorriRio.Scene.Container)((StackContainer)match.Window.Items[0].Child).A).Viewpoint);
-				Assert.True(Reserve(match, BallTeam.Green) < reserve);
+				GameRuleTests.Statistics(match, BallTeam.Green, out alive, out after);
+				Assert.True(after < reserve);
 				Game.GameState = null;
 				match.Scene.Dispose();
 			});

@@ -54,7 +54,6 @@ namespace CombatPool.Ball
 			
 			if (Target != null && (Target.Client == null || Target.Client.Dead || Target.Client.Ball != Target))
 			{
-				PreviousTarget = Target;
 				Target = null;
 				Activity = AIActivity.Wander;
 			}

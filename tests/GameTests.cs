@@ -207,7 +207,9 @@ namespace CombatPool.Tests
 				ForgetSettings(false);
 				Assert.Equal(1, CombatPool.Settings.Settings.Current.Audio.Music);
 				FieldInfo message = typeof(DorriRio.Presentation.Theme.Theme).GetField("Message", BindingFlags.NonPublic | BindingFlags.Instance);
-				Assert.Contains("the music volume is above one", (string)message.GetValue(Game.Theme));
+				string text = (string)message.GetValue(Game.Theme);
+				Assert.Contains("the music volume is above one", text);
+				Assert.InRange(Game.Theme.Font.MeasureString(text).X * Game.Theme.Scale, 0, Game.GraphicsDevice.PresentationParameters.BackBufferWidth);
 				using (var store = IsolatedStorageFile.GetUserStoreForDomain())
 					Assert.False(store.FileExists("Settings"));
 				Game.Theme.SetMessage(null, false);

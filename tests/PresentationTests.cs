@@ -123,6 +123,13 @@ namespace CombatPool.Tests
 			var frame = new MenuSpriteContainer(UiTheme.Current.WindowBorder, framed);
 			Assert.Null(frame.Click(Window, new Point(5, 100)));
 			Assert.Same(framed, frame.Click(Window, new Point(10, 100)));
+
+			// The split screen's grid hands on what its cell took.
+			var cell = new Probe();
+			var split = new DynamicGridContainer();
+			new DynamicGridContainer.GridItem(split, cell);
+			split.Resized(Window);
+			Assert.Same(cell, split.Click(Window, new Point(100, 100)));
 		}
 
 		[Fact]

@@ -138,7 +138,8 @@ namespace DorriRio.Presentation.Container.Divider
 			{
 				if (item.GetViewport(viewport).Contains(mouse))
 				{
-					if (item.Child.Click(item.GetViewport(viewport), mouse) != null) result = null;
+					Container clicked = item.Child.Click(item.GetViewport(viewport), mouse);
+					if (clicked != null) result = clicked;
 				}
 			}
 			return result;

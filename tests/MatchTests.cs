@@ -142,6 +142,28 @@ namespace CombatPool.Tests
 			ball.Controller = controller;
 		}
 
+		[Fact]
+		public void TheAimStopsAtTheNearestOfTheSurfacesInLine()
+		{
+			Gpu.Run(() =>
+			{
+				LocalClient player = new LocalClient();
+				LocalGameState match = new LocalGameState("Arenas/Jack's Track/Master", new Ruleset(1, 1, 1, 5, 0, true, false), new List<Client> { player });
+				// A second wall behind the first, whose near face, at z = 1, stays the nearest surface in line.
+				match.Scene.SpawnEntity(new DorriRio.Import.RayBlocker { Model = "Arenas/Jack's Track/Wall", Location = new DorriRio.Import.Marker { Location = new Vector3(0, 15, 0) } });
+				CombatPool.Ball.Ball enemy = match.Balls.Cast<CombatPool.Ball.Ball>().Single(ball => ball != player.Ball);
+				// The enemy behind both walls, then out of line: the left gun is at x = 0.
+				foreach (Vector3 at in new[] { new Vector3(1.5f, 1, -30), new Vector3(40, 1, -30) })
+				{
+					Carry(enemy, at);
+					Carry(player.Ball, new Vector3(1.5f, 1, 20));
+					Assert.True(player.Ball.AimHit);
+					Assert.Equal(1, player.Ball.AimPoint.Z, 2);
+				}
+				match.Scene.Dispose();
+			});
+		}
+
 		/// <summary>
 		/// One AI ball a team; the green one stands at its spawn point facing -z, on the open floor.
 		/// </summary>

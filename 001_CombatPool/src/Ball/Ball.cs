@@ -135,8 +135,9 @@ namespace CombatPool.Ball
 					if (item is Ball) continue;
 					var result = item.Raycast(aimHit, AimStart, relAim, aimLocation, length);
 					if (result == null || result.Along >= lowest) continue;
-					// A world surface blocks this ball; the surface is recorded as the aim point
-					// only if no ball target was found yet.
+					lowest = result.Along;
+					// A world surface blocks this ball; the nearest surface is recorded as the aim
+					// point only if no ball target was found yet.
 					if (AimTarget == null)
 					{
 						AimNormal = result.Normal;
@@ -165,6 +166,7 @@ namespace CombatPool.Ball
 					if (item is Ball) continue;
 					var result = item.Raycast(aimHit, AimStart, Transform.Forward, Transform.Forward * 1024.0f, 1024.0f);
 					if (result == null || result.Along >= lowest) continue;
+					lowest = result.Along;
 					AimPoint = result.HitPoint;
 					AimNormal = result.Normal;
 					AimHit = true;

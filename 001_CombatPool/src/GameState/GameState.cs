@@ -359,13 +359,13 @@ namespace CombatPool.GameState
 						{
 							Current = TeamIterators[Team].Current.Ball;
 							
-							// Clients whose ball is null are skipped by moving to the next team; a
-							// null ball ends that team's iteration early.
+							// Clients whose ball is null, such as one whose spawn is queued, are
+							// skipped, and the team's next client is tried.
 							if (Current != null)
 								return true;
 						}
-						
-						Team++;
+						else
+							Team++;
 					}
 					
 					Current = null;

@@ -49,7 +49,8 @@ namespace CombatPool.Menus
 		{
 			ParentContainer.ChildChanged (Switch, new FadeTransition (ParentGraphics.Window, false, true, false) );
 			
-			// Restore camera
+			// Restore camera; the preview's own camera leaves the scene.
+			(ParentGraphics.ParentSettings.ParentHome.SceneContainer.Viewpoint as SpectatorCamera).Dispose ();
 			ParentGraphics.ParentSettings.ParentHome.SceneContainer.Viewpoint = ParentGraphics.ParentSettings.ParentHome.Interpolator;
 		}
 	}

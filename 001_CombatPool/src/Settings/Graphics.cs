@@ -68,12 +68,14 @@ namespace CombatPool.Settings
 			// modes.
 			game.InactiveSleepTime = TimeSpan.FromSeconds( 1 );
 			
-			// Locked mode uses a fixed 30 frames per second; unlocked mode uses a variable step
-			// and also turns off vsync.
+			// Locked mode uses a fixed 30 frames per second with vsync; unlocked mode uses a
+			// variable step and turns vsync off.
 			if (!this.FramerateUnlocked)
 			{
 				game.TargetElapsedTime = TimeSpan.FromSeconds( 1.0 / 30.0 );
 				game.IsFixedTimeStep = true;
+				
+				game.Manager.SynchronizeWithVerticalRetrace = true;
 			}
 			else
 			{

@@ -1,7 +1,11 @@
+extern alias OldEngine;
+
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 using DorriRio.Scene;
 using DorriRio.Scene.Entity;
@@ -56,7 +60,6 @@ namespace CombatPool.Tests
 			public override void Setup(Scene parentScene, object data)
 			{
 				base.Setup(parentScene, data);
-				PreviousTransform = Transform;
 				Collision = Sphere;
 				Sphere.Location = Transform.Translation;
 			}
@@ -73,6 +76,13 @@ namespace CombatPool.Tests
 				base.ApplyCollision();
 				Sphere.Location = Transform.Translation;
 			}
+		}
+
+		/// <summary>
+		/// A physics actor that keeps the marker it was set up on.
+		/// </summary>
+		class Stone : ActorPhysics
+		{
 		}
 
 		static readonly TimeSpan Step = TimeSpan.FromSeconds(0.1);
@@ -137,6 +147,133 @@ namespace CombatPool.Tests
 				// Each moves half the overlap of 1; had b met a already moved, b would move less.
 				Near(new Vector3(-1, 1, 0), a.Position);
 				Near(new Vector3(1, 1, 0), b.Position);
+
+				// Two on one spot stay where they are in plan, rather than at NaN; an actor on its
+				// own marker collides from it.
+				Puck c = Puck.At(scene, 10, 0);
+				Puck.At(scene, 10, 0);
+				Stone stone = scene.AddEntity(new Stone(), new Data.ActorPhysicsModel { Location = new Data.Marker { Location = new Vector3(30, 0, 1) } }) as Stone;
+				scene.Update(TimeSpan.FromMilliseconds(1));
+				Near(new Vector3(10, 0, 0), c.Position * new Vector3(1, 0, 1));
+				Near(new Vector3(30, 1, 0), stone.CollisionCenter);
+			});
+		}
+
+		[Fact]
+		public void AContainerWithoutAViewpointDrawsWithADefaultCameraOfItsViewport()
+		{
+			Gpu.Run(() =>
+			{
+				DorriRio.Scene.Container container = new DorriRio.Scene.Container(Flat(), null);
+				DorriRio.Presentation.Theme.Theme.Current.SpriteBatch.Begin();
+				container.Draw(new Rectangle(0, 0, 400, 200));
+				DorriRio.Presentation.Theme.Theme.Current.SpriteBatch.End();
+				Assert.Equal(2, container.CameraViewpoint.AspectRatio);
+			});
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		static void Abandon()
+		{
+			new Logger();
+		}
+
+		[Fact]
+		public void AnEntityNeverSetUpIsCollectedWithoutAScene()
+		{
+			Abandon();
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
+		}
+
+		/// <summary>
+		/// One mesh whose two parts share one vertex and one index buffer: the first part is the
+		/// triangle of the last three corners, from its own start index and vertex offset, the second
+		/// that of the first three.
+		/// </summary>
+		static Model TwoParts(params Vector3[] corners)
+		{
+			GraphicsDevice device = Shared.Device;
+			VertexBuffer vertices = new VertexBuffer(device, VertexPositionColor.VertexDeclaration, 6, BufferUsage.None);
+			vertices.SetData(corners.Select(corner => new VertexPositionColor(corner, Color.White)).ToArray());
+			IndexBuffer indices = new IndexBuffer(device, IndexElementSize.SixteenBits, 6, BufferUsage.None);
+			indices.SetData(new short[] { 0, 1, 2, 0, 1, 2 });
+			List<ModelMeshPart> parts = new List<ModelMeshPart>();
+			for (int i = 1; i >= 0; i--)
+				parts.Add(new ModelMeshPart { VertexBuffer = vertices, IndexBuffer = indices, StartIndex = 3 * i, VertexOffset = 3 * i, NumVertices = 3, PrimitiveCount = 1 });
+			ModelBone bone = new ModelBone { Transform = Matrix.Identity };
+			ModelMesh mesh = new ModelMesh(device, parts) { ParentBone = bone };
+			return new Model(device, new List<ModelBone> { bone }, new List<ModelMesh> { mesh });
+		}
+
+		class Blocker : RayBlocker
+		{
+			public Blocker(Model model)
+			{
+				Model = model;
+				Transform = Matrix.Identity;
+				RebuildCache();
+			}
+		}
+
+		[Fact]
+		public void NavmeshesBlockersAndPickingReadEachPartFromItsOwnPlaceInSharedBuffers()
+		{
+			Gpu.Run(() =>
+			{
+				Vector3 down = -Vector3.UnitY, where;
+				// Flat triangles at x 0..4 and x 20..24, the second in the first part.
+				Model floor = TwoParts(Vector3.Zero, new Vector3(0, 0, -4), new Vector3(4, 0, 0), new Vector3(20, 0, 0), new Vector3(20, 0, -4), new Vector3(24, 0, 0));
+				Assert.NotNull(new Navmesh(floor).FindNearestTriangle(new Vector3(21, 1, -1), out where));
+				Assert.Null(new Navmesh(new Model(Shared.Device, new List<ModelBone>(), new List<ModelMesh>())).FindNearestTriangle(Vector3.Zero, out where));
+
+				Blocker blocker = new Blocker(floor);
+				Assert.Equal(0.5f, blocker.Raycast(new Vector3(21, -5, -1), new Vector3(21, 5, -1), down, 10 * down, 10).Along, 4);
+				Assert.Equal(0.5f, blocker.Raycast(new Vector3(1, -5, -1), new Vector3(1, 5, -1), down, 10 * down, 10).Along, 4);
+				// A ray that stops short of the floor is not blocked.
+				Assert.Null(blocker.Raycast(new Vector3(1, 1, -1), new Vector3(1, 5, -1), down, 4 * down, 4));
+
+				// In clip space, the first part's triangle covers the centre at depth 0.5.
+				Model picked = TwoParts(new Vector3(0.5f, 0.5f, 0.2f), new Vector3(0.9f, 0.5f, 0.2f), new Vector3(0.5f, 0.9f, 0.2f), new Vector3(-0.5f, -0.5f, 0.5f), new Vector3(0.5f, -0.5f, 0.5f), new Vector3(0, 0.5f, 0.5f));
+				float depth = 1;
+				Assert.True(picked.Picked(Matrix.Identity, Vector2.Zero, Matrix.Identity, ref depth));
+				Assert.Equal(0.5f, depth, 4);
+			});
+		}
+
+		/// <summary>
+		/// How many pixels of a 64 by 64 target a white billboard of the old engine covers at a depth
+		/// in front of a camera whose near plane is at 1.
+		/// </summary>
+		static int Covered(OldEngine::DorriRio.BillboardSpriteBatch batch, Texture2D white, float depth)
+		{
+			Matrix projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver2, 1, 1, 1000);
+			Color[] pixels = new Color[64 * 64];
+			using (RenderTarget2D target = new RenderTarget2D(Shared.Device, 64, 64))
+			{
+				Shared.Device.SetRenderTarget(target);
+				Shared.Device.Clear(Color.Black);
+				batch.Begin();
+				batch.DrawBillboard(projection, white, new Vector3(0, 0, -depth), Color.White, 8, 0, new Rectangle(0, 0, 4, 4));
+				batch.End();
+				Shared.Device.SetRenderTarget(null);
+				target.GetData(pixels);
+			}
+			return pixels.Count(pixel => pixel.R > 128);
+		}
+
+		[Fact]
+		public void TheOldEnginesBillboardsShrinkWithTheirDistance()
+		{
+			Gpu.Run(() =>
+			{
+				using (Texture2D white = new Texture2D(Shared.Device, 4, 4))
+				{
+					white.SetData(Enumerable.Repeat(Color.White, 16).ToArray());
+					OldEngine::DorriRio.BillboardSpriteBatch batch = new OldEngine::DorriRio.BillboardSpriteBatch(Shared.Device, 1, white);
+					// Twice as far is half as wide, a quarter of the area.
+					Assert.InRange(Covered(batch, white, 2) / (float)Covered(batch, white, 4), 3.5f, 4.5f);
+				}
 			});
 		}
 

@@ -105,6 +105,8 @@ namespace DorriRio
             ActorPhysicsData actorData = data as ActorPhysicsData;
             // The location is spawned as a Marker component, which supplies the starting triangle.
             Marker mark = SpawnComponent(actorData.Location) as Marker;
+            // The first step's escape test starts from where the actor stands.
+            PreviousTransform = Transform;
             if (mark.NearestTriangle == null)
                 NavmeshTriangle = null;
             else

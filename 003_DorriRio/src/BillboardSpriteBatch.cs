@@ -135,7 +135,7 @@ namespace DorriRio
                         Draw(texture, new Vector2(
                             (transformed.X * GraphicsDevice.Viewport.Width + GraphicsDevice.Viewport.Width) * 0.5f,
                             (transformed.Y * -GraphicsDevice.Viewport.Height + GraphicsDevice.Viewport.Height) * 0.5f), uvs, color, angle,
-                        new Vector2(uvs.Width / 2f, uvs.Height / 2f), scale / transformed.Z, SpriteEffects.None, _Z);
+                        new Vector2(uvs.Width / 2f, uvs.Height / 2f), scale / transformed.W, SpriteEffects.None, _Z);
         }
 
     }

@@ -21,9 +21,9 @@ namespace DorriRio {
             DorriRio.Import.MarkerCone markercone = data as DorriRio.Import.MarkerCone;
             Radius = markercone.Radius;
             RadiusSquared = Radius * Radius;
-            // SpotAngle keeps the sine of the configured angle in degrees, not an angle, and is
+            // SpotAngle keeps 1 - cos of the configured angle in degrees, not an angle, and is
             // compared against 1 - cos of the offset.
-            SpotAngle = (float)Math.Sin(MathHelper.ToRadians(markercone.SpotAngle));
+            SpotAngle = 1 - (float)Math.Cos(MathHelper.ToRadians(markercone.SpotAngle));
             base.Setup(parentEntity, data);
 
             // Cone Markers that are relocated can be removed if they have an erroneous position.
@@ -36,7 +36,7 @@ namespace DorriRio {
 
         public bool GetInSpot(Vector3 position) {
             // Inside the spot when 1 - cos(angle to Normal) is at most SpotAngle; for 30 degrees
-            // SpotAngle is 0.5, allowing offsets up to 60 degrees.
+            // SpotAngle is about 0.134, allowing offsets up to 30 degrees.
             if(1 - Vector3.Dot(Vector3.Normalize(position - Transform.Translation), Normal) > SpotAngle) {
                 return false;
             }

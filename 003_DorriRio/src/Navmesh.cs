@@ -15,6 +15,9 @@ namespace DorriRio {
         /// </summary>
         public Navmesh(Model buildFrom) {
             Model = buildFrom;
+            // Empty until a part is read, so a model without one gives an empty navmesh.
+            Triangles = new NavmeshTriangle[0];
+            Vertices = new NavmeshVertex[0];
 
             if(buildFrom.Meshes.Count > 0) {
                 if(buildFrom.Meshes[0].MeshParts.Count > 0) {
@@ -23,7 +26,7 @@ namespace DorriRio {
                     foreach(VertexElement element in part.VertexBuffer.VertexDeclaration.GetVertexElements()) {
                         if(element.VertexElementUsage == VertexElementUsage.Position) {
                             // If the index count is not a multiple of 3 or no Position element
-                            // exists, Triangles stays null and the linking loop below throws.
+                            // exists, Triangles stays empty.
                             if(part.IndexBuffer.IndexCount % 3 == 0) {
                                 Vector3[] vertexBufferData = new Vector3[part.VertexBuffer.VertexCount];
                                 part.VertexBuffer.GetData<Vector3>(element.Offset, vertexBufferData, 0, part.VertexBuffer.VertexCount, part.VertexBuffer.VertexDeclaration.VertexStride);

@@ -181,13 +181,11 @@ namespace DorriRio
                 SpriteBatch.End();
             }
 
-            SceneTransitionProgress -= (float)time.TotalSeconds;
-            // Wraps the timer into 0..1 so the sweep restarts each second; the loop also absorbs a
-            // frame longer than one second.
-            while (SceneTransitionProgress < 0)
-                SceneTransitionProgress += 1.0f;
-            // Maps the looping progress to an alpha cutoff, 1.0 giving 0 and 0.0 giving 255, so
-            // the transition texture's pixels are culled in a repeating sweep.
+            // The sweep follows the fade: with no transition TransitionProgress is 1.0 and the
+            // overlay is clear, and it turns black as the fade falls to 0.0.
+            SceneTransitionProgress = 1.0f - TransitionProgress;
+            // Maps the progress to an alpha cutoff, 1.0 giving 0 and 0.0 giving 255, so the
+            // transition texture's pixels are culled in a sweep.
             SceneTransitionEffect.ReferenceAlpha = (int)(byte)MathHelper.Lerp(((float)Byte.MaxValue), 0.0f, SceneTransitionProgress);
             Matrix OrthoMatrix = Matrix.CreateOrthographicOffCenter(0.0f, GraphicsDevice.Viewport.Width, GraphicsDevice.Viewport.Height, 0.0f, 0.0f, 1.0f);
             // Shifts by half a pixel so texels line up with screen pixels under this projection.

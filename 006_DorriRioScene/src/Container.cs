@@ -25,8 +25,10 @@ namespace DorriRio.Scene
 			// restarted for the remaining UI.
 			Theme.Current.SpriteBatch.End();
 			Viewport viewport2 = new Viewport(viewport);
-			// Without a viewpoint the last camera, initially the default one, is reused.
+			// Without a viewpoint the last camera, initially the default one, is reused; the default
+			// one has no viewport, and so no aspect ratio, until it takes the first one it is drawn in.
 			if (Viewpoint != null) CameraViewpoint = Viewpoint.GetCamera(viewport2, TimeSpan.Zero);
+			else if (CameraViewpoint.AspectRatio == 0) CameraViewpoint = new CameraViewpoint(CameraViewpoint.FOV, viewport2, CameraViewpoint.Near, CameraViewpoint.Far, CameraViewpoint.Camera, CameraViewpoint.Target, CameraViewpoint.Up);
 			Scene.Draw(viewport2, CameraViewpoint);
 			Theme.Current.SpriteBatch.Begin();
 		}

@@ -300,7 +300,7 @@ namespace DorriRio.Scene
 			Triangles = new NavmeshTriangle[0];
 		}
 
-		public Navmesh(Model buildFrom)
+		public Navmesh(Model buildFrom) : this()
 		{
 			Model = buildFrom;
 			// Only the first part of the first mesh is read; a model without one yields an empty
@@ -319,17 +319,18 @@ namespace DorriRio.Scene
 							Vector3[] vectors = new Vector3[modelMeshPart.VertexBuffer.VertexCount];
 							modelMeshPart.VertexBuffer.GetData(position.Offset, vectors, 0, modelMeshPart.VertexBuffer.VertexCount, modelMeshPart.VertexBuffer.VertexDeclaration.VertexStride);
 							// Indices are read as 16-bit, so the index buffer must use 16-bit
-							// indices.
-							short[] indices = new short[modelMeshPart.IndexBuffer.IndexCount];
-							modelMeshPart.IndexBuffer.GetData(indices);
+							// indices; only the part's own, which count from its vertex offset in
+							// buffers that other parts may share.
+							short[] indices = new short[modelMeshPart.PrimitiveCount * 3];
+							modelMeshPart.IndexBuffer.GetData(modelMeshPart.StartIndex * 2, indices, 0, indices.Length);
 
 							Vertices = new NavmeshVertex[modelMeshPart.VertexBuffer.VertexCount];
-							Triangles = new NavmeshTriangle[modelMeshPart.IndexBuffer.IndexCount / 3];
+							Triangles = new NavmeshTriangle[modelMeshPart.PrimitiveCount];
 
 							for (int j = 0; j < modelMeshPart.VertexBuffer.VertexCount; j++)
 								Vertices[j] = new NavmeshVertex(Vector3.Transform(vectors[j], buildFrom.Meshes[0].ParentBone.Transform));
-							for (int j = 0; j < modelMeshPart.IndexBuffer.IndexCount; j += 3)
-								Triangles[j / 3] = new NavmeshTriangle(this, Vertices[indices[j]], Vertices[indices[j + 1]], Vertices[indices[j + 2]]);
+							for (int j = 0; j < indices.Length; j += 3)
+								Triangles[j / 3] = new NavmeshTriangle(this, Vertices[indices[j] + modelMeshPart.VertexOffset], Vertices[indices[j + 1] + modelMeshPart.VertexOffset], Vertices[indices[j + 2] + modelMeshPart.VertexOffset]);
 							break;
 						}
 			}

@@ -143,11 +143,13 @@ namespace DorriRio.Scene.Audio
 			}
 
 			/// <summary>
-			/// Returns false because it has just removed itself from the parent list.
+			/// Returns false because it has just removed itself from the parent list; its sound is
+			/// released with it.
 			/// </summary>
 			public override bool Disable()
 			{
 				Parent.Instances.Remove(this);
+				EffectInstance.Dispose();
 				return false;
 			}
 

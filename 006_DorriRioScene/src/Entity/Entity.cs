@@ -9,11 +9,13 @@ namespace DorriRio.Scene.Entity
 		}
 
 		/// <summary>
-		/// The finalizer calls Dispose, which removes the entity from ParentScene.
+		/// The finalizer calls Dispose, which removes the entity from ParentScene; an entity that was
+		/// never set up has no scene to leave.
 		/// </summary>
 		~Entity()
 		{
-			Dispose();
+			if (ParentScene != null)
+				Dispose();
 		}
 
 		public virtual void Reload() { }

@@ -195,9 +195,9 @@ namespace DorriRio.Scene.Entity.Actor
                 Vector3 difference = Transform.Translation - otherCenter;
                 float distance = difference.Length();
 
-                // Two centres at the same point give zero distance, and this division then yields
-                // NaN.
-                Vector3 normal = difference / distance;
+                // Two centres at the same point give zero distance; SafeNormalize then gives Up,
+                // which the ground takes back, where a division would give NaN.
+                Vector3 normal = difference.SafeNormalize();
                 float maximumDistance = this.CollisionRadius(normal) + e.CollisionRadius(-normal);
                 if (distance > maximumDistance) continue;
 
@@ -238,6 +238,9 @@ namespace DorriRio.Scene.Entity.Actor
             // Collision comes from the spawned marker; its nearest triangle, if any, places the
             // actor on the navmesh.
             DorriRio.Scene.Entity.Marker.Marker newCollision = SpawnComponent(actor.Location) as DorriRio.Scene.Entity.Marker.Marker;
+            Collision = newCollision;
+            // The first step's escape test starts from where the actor stands.
+            PreviousTransform = Transform;
             if (newCollision.NearestTriangle == null)
                 NavmeshTriangle = null;
             else SetNavmeshTriangle(newCollision.NearestTriangle);

@@ -27,8 +27,10 @@ namespace DorriRio.Scene.Entity.Actor
 							{
 								Vector3[] Vectors = new Vector3[mp.VertexBuffer.VertexCount];
 								mp.VertexBuffer.GetData(position.Offset, Vectors, 0, mp.VertexBuffer.VertexCount, mp.VertexBuffer.VertexDeclaration.VertexStride);
-								short[] Indices = new short[mp.IndexBuffer.IndexCount];
-								mp.IndexBuffer.GetData(Indices);
+								// The part's own indices, which count from its vertex offset, in
+								// buffers that other parts may share.
+								ushort[] Indices = new ushort[mp.PrimitiveCount * 3];
+								mp.IndexBuffer.GetData(mp.StartIndex * 2, Indices, 0, Indices.Length);
 
 								for (int i = 0; i < Indices.Length; )
 								{
@@ -39,7 +41,7 @@ namespace DorriRio.Scene.Entity.Actor
 									{
 										// The index advances inside this loop, so the continue
 										// statements below still move to the next triangle.
-										screenTriangle[j] = Vector4.Transform(new Vector4(Vectors[Indices[i++]], 1), Transformation);
+										screenTriangle[j] = Vector4.Transform(new Vector4(Vectors[Indices[i++] + mp.VertexOffset], 1), Transformation);
 										// Dividing by W gives normalized device coordinates
 										// comparable with the mouse position.
 										screenTriangle2D[j] = new Vector2(screenTriangle[j].X, screenTriangle[j].Y) / screenTriangle[j].W;

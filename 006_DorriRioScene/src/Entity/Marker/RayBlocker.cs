@@ -55,15 +55,23 @@ namespace DorriRio.Scene.Entity.Marker
 								continue;
 							Vector3[] vertices = new Vector3[part.VertexBuffer.VertexCount];
 							part.VertexBuffer.GetData(element.Offset, vertices, 0, part.VertexBuffer.VertexCount, part.VertexBuffer.VertexDeclaration.VertexStride);
-							// Indices are read as 16-bit values.
-							short[] indices = new short[part.IndexBuffer.IndexCount];
-							part.IndexBuffer.GetData(indices);
+							// The part's own indices, at the buffer's element size, count from its vertex
+							// offset in buffers that other parts may share.
+							int[] indices = new int[part.PrimitiveCount * 3];
+							if (part.IndexBuffer.IndexElementSize == IndexElementSize.ThirtyTwoBits)
+								part.IndexBuffer.GetData(part.StartIndex * 4, indices, 0, indices.Length);
+							else
+							{
+								ushort[] shortIndices = new ushort[indices.Length];
+								part.IndexBuffer.GetData(part.StartIndex * 2, shortIndices, 0, shortIndices.Length);
+								Array.Copy(shortIndices, indices, indices.Length);
+							}
 							
 							for (int i = 0; i < indices.Length; )
 							{
 								Vector3[] newVertices = new Vector3[3];
 								for (int j = 0; j < 3; j++)
-									newVertices[j] = Vector3.Transform(vertices[indices[i++]], meshTransform);
+									newVertices[j] = Vector3.Transform(vertices[indices[i++] + part.VertexOffset], meshTransform);
 								CachedTriangles.Add(new CachedTriangle(newVertices));
 							}
 						}
@@ -104,6 +112,9 @@ namespace DorriRio.Scene.Entity.Marker
 				float UnconstrainedFraction = Vector3.Dot(tri.Edges[1], diffCrossEdge0) / start_dot;
 				// Distance along the ray, as the comments of this method say.
 				if (UnconstrainedFraction <= 0) //Behind the starting point, or on the line
+					continue;
+				// Past the end point: the ray stops short of it.
+				if (UnconstrainedFraction > length)
 					continue;
 
 				//It hit! But it might hit another surface on the way, so test if we already found a hit that we should pop to instead.

@@ -15,7 +15,6 @@ namespace DorriRio
         private static AlphaTestEffect SceneTransitionEffect;
         private static Texture2D SceneTransitionTexture;
         public static string TransitionTarget = String.Empty;
-        private static float SceneTransitionProgress = 1.0f;
         private static float TransitionProgress = 1.0f;
 
         /// <summary>
@@ -181,12 +180,10 @@ namespace DorriRio
                 SpriteBatch.End();
             }
 
-            // The sweep follows the fade: with no transition TransitionProgress is 1.0 and the
-            // overlay is clear, and it turns black as the fade falls to 0.0.
-            SceneTransitionProgress = 1.0f - TransitionProgress;
-            // Maps the progress to an alpha cutoff, 1.0 giving 0 and 0.0 giving 255, so the
-            // transition texture's pixels are culled in a sweep.
-            SceneTransitionEffect.ReferenceAlpha = (int)(byte)MathHelper.Lerp(((float)Byte.MaxValue), 0.0f, SceneTransitionProgress);
+            // The sweep follows the fade: TransitionProgress maps to an alpha cutoff, 1.0 (no
+            // transition) giving 255, which culls every pixel of the transition texture, and 0.0
+            // giving 0, which draws it all black.
+            SceneTransitionEffect.ReferenceAlpha = (int)(byte)MathHelper.Lerp(0.0f, ((float)Byte.MaxValue), TransitionProgress);
             Matrix OrthoMatrix = Matrix.CreateOrthographicOffCenter(0.0f, GraphicsDevice.Viewport.Width, GraphicsDevice.Viewport.Height, 0.0f, 0.0f, 1.0f);
             // Shifts by half a pixel so texels line up with screen pixels under this projection.
             Matrix HalfPixelOffset = Matrix.CreateTranslation(-0.5f, -0.5f, 0);

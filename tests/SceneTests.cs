@@ -41,6 +41,12 @@ namespace CombatPool.Tests
 				if (Quits)
 					Dispose();
 			}
+
+			public override void Dispose()
+			{
+				Log.Add("dispose");
+				base.Dispose();
+			}
 		}
 
 		/// <summary>
@@ -131,7 +137,7 @@ namespace CombatPool.Tests
 				scene.ToUpdate += time => log.Add("ToUpdate");
 				scene.Update(Step);
 				scene.Update(Step);
-				Assert.Equal(new[] { "quit", "stay", "ToUpdate", "stay", "ToUpdate" }, log);
+				Assert.Equal(new[] { "quit", "dispose", "stay", "ToUpdate", "stay", "ToUpdate" }, log);
 				Assert.DoesNotContain(quitter, scene.Entities);
 			});
 		}
@@ -173,17 +179,24 @@ namespace CombatPool.Tests
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		static void Abandon()
+		static void Abandon(Scene scene, List<string> log)
 		{
 			new Logger();
+			((Entity)scene.AddEntity(new Logger { Log = log }, null)).Dispose();
 		}
 
+		/// <summary>
+		/// Neither finalizer may reach a scene: the first entity never had one, the second has left
+		/// its own already.
+		/// </summary>
 		[Fact]
-		public void AnEntityNeverSetUpIsCollectedWithoutAScene()
+		public void AnEntityNeverSetUpOrDisposedAlreadyIsCollectedWithoutAScene()
 		{
-			Abandon();
+			List<string> log = new List<string>();
+			Gpu.Run(() => Abandon(Flat(), log));
 			GC.Collect();
 			GC.WaitForPendingFinalizers();
+			Assert.Equal(new[] { "dispose" }, log);
 		}
 
 		/// <summary>

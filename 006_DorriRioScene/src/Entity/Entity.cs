@@ -10,7 +10,8 @@ namespace DorriRio.Scene.Entity
 
 		/// <summary>
 		/// The finalizer calls Dispose, which removes the entity from ParentScene; an entity that was
-		/// never set up has no scene to leave.
+		/// never set up has no scene to leave, and one that has left it is no longer finalized
+		/// (Scene.RemoveEntity).
 		/// </summary>
 		~Entity()
 		{

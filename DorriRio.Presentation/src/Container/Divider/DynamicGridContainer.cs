@@ -46,14 +46,14 @@ namespace DorriRio.Presentation.Container.Divider
 			if (closest > 1) closest = 1 / closest;
 			for (int cols = 2; cols <= Items.Count; cols++)
 			{
-				float cmp = (float)(viewport.Width / cols) / (float)(viewport.Height / GetRows(cols));
-				if (cmp > 1) cmp = 1 / cmp;
+				float ratio = (float)(viewport.Width / cols) / (viewport.Height / GetRows(cols));
+				if (ratio > 1) ratio = 1 / ratio;
 				// A strict comparison keeps the smaller column count on ties.
-				if (cmp > closest)
+				if (ratio > closest)
 				{
 					Columns = cols;
 					Rows = GetRows(cols);
-					closest = cmp;
+					closest = ratio;
 				}
 			}
 		}
@@ -157,7 +157,7 @@ namespace DorriRio.Presentation.Container.Divider
 					else
 					{
 						item.Child = to;
-						if (to != null) to.ParentContainer = this;
+						to.ParentContainer = this;
 					}
 					return;
 				}

@@ -85,16 +85,16 @@ namespace DorriRio
                     {
                         // Points from the shadow centre toward where the light direction, reaching
                         // ShadowLength, lands on the triangle plane.
-                        Vector3 ShadowRarget = InsideTriangle.ProjectOnto(
+                        Vector3 ShadowTarget = InsideTriangle.ProjectOnto(
                             Transform.Translation - LightingChannels[i].Normal * ShadowLength) - Shadowed;
-                        Vector3 iPerp = Vector3.Normalize(ShadowRarget) * ShadowRadius;
+                        Vector3 iPerp = Vector3.Normalize(ShadowTarget) * ShadowRadius;
                         Vector3 jPerp = Vector3.Cross(InsideTriangle.Normal, iPerp);
                         // The quad reaches half the radius behind the centre and the full target
                         // length in front of it.
                         iPerp *= 0.5f;
                         ShadowVertices[b].Position = Shadowed + (-jPerp + iPerp);
-                        ShadowVertices[b + 1].Position = Shadowed + (-jPerp - ShadowRarget);
-                        ShadowVertices[b + 2].Position = Shadowed + (jPerp - ShadowRarget);
+                        ShadowVertices[b + 1].Position = Shadowed + (-jPerp - ShadowTarget);
+                        ShadowVertices[b + 2].Position = Shadowed + (jPerp - ShadowTarget);
                         ShadowVertices[b + 3].Position = Shadowed + (jPerp + iPerp);
                         ShadowVertices[b].Color = new Color(
                             LightingChannels[i].Color * 0.625f);
@@ -145,22 +145,22 @@ namespace DorriRio
                         float luminance = whollyLuminance * light.Luminosity;
                         if (luminance > 0.0f)
                         {
-                            if (LightingChannels[(int)light.Channel].Enabled)
+                            if (LightingChannels[light.Channel].Enabled)
                             {
                                 // Colour is weighted by falloff times luminance, normal by
                                 // luminance; both are divided or normalised below.
-                                LightingChannels[(int)light.Channel].Color += light.Color * whollyLuminance * luminance;
-                                LightingChannels[(int)light.Channel].Normal += falloff.GetFalloff().GetNormal(
+                                LightingChannels[light.Channel].Color += light.Color * whollyLuminance * luminance;
+                                LightingChannels[light.Channel].Normal += falloff.GetFalloff().GetNormal(
                                     Transform.Translation) * luminance;
-                                LightingChannels[(int)light.Channel].Luminosity += luminance;
+                                LightingChannels[light.Channel].Luminosity += luminance;
                             }
                             else
                             {
-                                LightingChannels[(int)light.Channel].Color = light.Color * whollyLuminance * luminance;
-                                LightingChannels[(int)light.Channel].Normal = falloff.GetFalloff().GetNormal(
+                                LightingChannels[light.Channel].Color = light.Color * whollyLuminance * luminance;
+                                LightingChannels[light.Channel].Normal = falloff.GetFalloff().GetNormal(
                                     Transform.Translation) * luminance;
-                                LightingChannels[(int)light.Channel].Luminosity = luminance;
-                                LightingChannels[(int)light.Channel].Enabled = true;
+                                LightingChannels[light.Channel].Luminosity = luminance;
+                                LightingChannels[light.Channel].Enabled = true;
                             }
                         }
                     }

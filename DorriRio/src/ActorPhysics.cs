@@ -47,7 +47,7 @@ namespace DorriRio
                 Vector3 ReverseEscapator = Vector3.Zero; // dummy output, don't need
                 int Escaped = NavmeshTriangle.Escaped(Transform.Translation, PreviousTransform.Translation, out Escapator, out ReverseEscapator);
                 // HORRIBLE COLLISION DETECTION
-                bool perpetuation = false;
+                bool wasReflection = false;
                 List<NavmeshTriangle> check = new List<NavmeshTriangle>();
                 check.Add(NavmeshTriangle);
                 // Walks across neighbouring triangles until the position lies inside one; a
@@ -59,9 +59,9 @@ namespace DorriRio
                         Transform.Translation = NavmeshTriangle.ProjectOnto(Escapator) + NavmeshTriangle.Normal * GroundClearance;
                         // A second edge hit in a row without crossing into a neighbour stops the
                         // walk, avoiding endless reflection in corners.
-                        if (perpetuation)
+                        if (wasReflection)
                             break;
-                        perpetuation = true;
+                        wasReflection = true;
                         Velocity = Vector3.Reflect(Velocity, NavmeshTriangle.Tangents[Escaped]);
                     }
                     else
@@ -70,7 +70,7 @@ namespace DorriRio
                         if (check.Contains(NavmeshTriangle))
                             break;
                         check.Add(NavmeshTriangle);
-                        perpetuation = false;
+                        wasReflection = false;
                     }
                     Escaped = NavmeshTriangle.Escaped(Transform.Translation, PreviousTransform.Translation, out Escapator, out ReverseEscapator);
                 }
@@ -81,19 +81,19 @@ namespace DorriRio
         {
             if (NavmeshTriangle != null)
             {
-                Vector3 dave = NavmeshTriangle.ProjectOnto(Transform.Translation) + NavmeshTriangle.Normal * GroundClearance;
+                Vector3 anchor = NavmeshTriangle.ProjectOnto(Transform.Translation) + NavmeshTriangle.Normal * GroundClearance;
                 // TILT
                 /////////////////////////// ORTHONORMAL BASIS FIXING
-                Vector3 gemina = Vector3.Lerp(NavmeshTriangle.Normal, Transform.Up, (float)Math.Pow(Stabilize, time.TotalSeconds));
-                Vector3 karkat = Vector3.Normalize(Vector3.Cross(Transform.Forward, gemina));
-                Vector3 vantas = -Vector3.Normalize(Vector3.Cross(gemina, karkat));
+                Vector3 newUp = Vector3.Lerp(NavmeshTriangle.Normal, Transform.Up, (float)Math.Pow(Stabilize, time.TotalSeconds));
+                Vector3 newRight = Vector3.Normalize(Vector3.Cross(Transform.Forward, newUp));
+                Vector3 newForward = -Vector3.Normalize(Vector3.Cross(newUp, newRight));
                 // Rebuilds an orthonormal matrix from the blended up, right and forward,
                 // positioned GroundClearance above the surface.
                 Transform = new Matrix(
-                      karkat.X,    karkat.Y,    karkat.Z, 0.0f,
-                     gemina.X,   gemina.Y,   gemina.Z, 0.0f,
-                     vantas.X,   vantas.Y,   vantas.Z, 0.0f,
-                        dave.X,      dave.Y,      dave.Z, 1.0f);
+                       newRight.X,    newRight.Y,    newRight.Z, 0.0f,
+                          newUp.X,       newUp.Y,       newUp.Z, 0.0f,
+                     newForward.X,  newForward.Y,  newForward.Z, 0.0f,
+                         anchor.X,      anchor.Y,      anchor.Z, 1.0f);
             }
             // Stored so the next frame's escape test can compare new and old positions.
             PreviousTransform = Transform;

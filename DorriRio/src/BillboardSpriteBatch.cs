@@ -128,14 +128,14 @@ namespace DorriRio
             Vector4 transformed = Vector4.Transform(new Vector4(location, 1f), viewProjection);
             transformed.X = transformed.X / transformed.W;
             transformed.Y = transformed.Y / transformed.W;
-            float _Z = transformed.Z / transformed.W;
-            if (_Z >= GraphicsDevice.Viewport.MinDepth && _Z <= GraphicsDevice.Viewport.MaxDepth)
+            float depth = transformed.Z / transformed.W;
+            if (depth >= GraphicsDevice.Viewport.MinDepth && depth <= GraphicsDevice.Viewport.MaxDepth)
                 if (transformed.X >= -1f && transformed.X <= 1f)
                     if (transformed.Y >= -1f && transformed.Y <= 1f)
                         Draw(texture, new Vector2(
                             (transformed.X * GraphicsDevice.Viewport.Width + GraphicsDevice.Viewport.Width) * 0.5f,
                             (transformed.Y * -GraphicsDevice.Viewport.Height + GraphicsDevice.Viewport.Height) * 0.5f), uvs, color, angle,
-                        new Vector2(uvs.Width / 2f, uvs.Height / 2f), scale / transformed.W, SpriteEffects.None, _Z);
+                        new Vector2(uvs.Width / 2f, uvs.Height / 2f), scale / transformed.W, SpriteEffects.None, depth);
         }
 
     }

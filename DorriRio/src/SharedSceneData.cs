@@ -183,7 +183,7 @@ namespace DorriRio
             // The sweep follows the fade: TransitionProgress maps to an alpha cutoff, 1.0 (no
             // transition) giving 255, which culls every pixel of the transition texture, and 0.0
             // giving 0, which draws it all black.
-            SceneTransitionEffect.ReferenceAlpha = (int)(byte)MathHelper.Lerp(0.0f, ((float)Byte.MaxValue), TransitionProgress);
+            SceneTransitionEffect.ReferenceAlpha = (byte)MathHelper.Lerp(0.0f, Byte.MaxValue, TransitionProgress);
             Matrix OrthoMatrix = Matrix.CreateOrthographicOffCenter(0.0f, GraphicsDevice.Viewport.Width, GraphicsDevice.Viewport.Height, 0.0f, 0.0f, 1.0f);
             // Shifts by half a pixel so texels line up with screen pixels under this projection.
             Matrix HalfPixelOffset = Matrix.CreateTranslation(-0.5f, -0.5f, 0);

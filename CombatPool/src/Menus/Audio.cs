@@ -69,8 +69,8 @@ namespace CombatPool.Menus
 		{
 			// Slides this window out to the right and the parent settings window back in from the
 			// left; the boolean flags mirror the ones used when opening.
-			DorriRio.Presentation.Container.Container parentcontaineredParent = Window.ParentContainer;
-			parentcontaineredParent.ChildChanged(Window,new StackContainer(new SlideTransition(new Vector2(-1,0),ParentSettings.Window,false,false),new SlideTransition(new Vector2(1,0),Window,false,true)));
+			DorriRio.Presentation.Container.Container parent = Window.ParentContainer;
+			parent.ChildChanged(Window,new StackContainer(new SlideTransition(new Vector2(-1,0),ParentSettings.Window,false,false),new SlideTransition(new Vector2(1,0),Window,false,true)));
 			
 			ParentSettings.ParentHome.Interpolator.SetTarget("Options");
 		}
@@ -104,8 +104,6 @@ namespace CombatPool.Menus
 			
 			Window = new MenuSpriteContainer(Theme.Current.WindowBorder,Grid);
 			
-			CombatPool.Settings.Graphics graphicssettings = CombatPool.Settings.Settings.Current.Graphics;
-			
 			Master.ValueChanged += AudioChanged;
 			Effects.ValueChanged += AudioChanged;
 			Music.ValueChanged += AudioChanged;
@@ -113,10 +111,10 @@ namespace CombatPool.Menus
 			Cancel.Clicked += CancelButton;
 			
 			
-			DorriRio.Presentation.Container.Container parentcontaineredParent = ParentSettings.Window.ParentContainer;
+			DorriRio.Presentation.Container.Container parent = ParentSettings.Window.ParentContainer;
 			// Opening reverses Close: the parent slides out left and this window slides in from
 			// the right.
-			parentcontaineredParent.ChildChanged(ParentSettings.Window,new StackContainer(new SlideTransition(new Vector2(-1,0),ParentSettings.Window,false,true),new SlideTransition(new Vector2(1,0),Window,false,false)));
+			parent.ChildChanged(ParentSettings.Window,new StackContainer(new SlideTransition(new Vector2(-1,0),ParentSettings.Window,false,true),new SlideTransition(new Vector2(1,0),Window,false,false)));
 			
 			ParentSettings.ParentHome.Interpolator.SetTarget("Graphics");
 		}

@@ -97,9 +97,9 @@ namespace CombatPool.Menus
 			return null;
 		}
 		
-		public HUD (GameState.GameState game, Client client)
+		public HUD (GameState.GameState gameState, Client client)
 		{
-			this.GameState = game;
+			this.GameState = gameState;
 			Client = client;
 		}
 	}

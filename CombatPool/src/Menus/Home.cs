@@ -46,7 +46,7 @@ namespace CombatPool.Menus {
 			ActiveScene.Dispose();
 			Game.GameState = new LocalGameState("Arenas/Jack's Track/Master", new Ruleset(), Game.Clients);
 			// the fade transition takes the old window so the menu fades out as the match appears
-			StackContainer container = new StackContainer((Game.GameState as LocalGameState).Window, new FadeTransition(Window, true, true, true));
+			StackContainer container = new StackContainer(Game.GameState.Window, new FadeTransition(Window, true, true, true));
 			parent.ChildChanged(Window, container);
 		}
 		public void SettingsClicked(object caller, EventArgs e) {

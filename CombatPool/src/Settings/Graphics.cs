@@ -44,19 +44,13 @@ namespace CombatPool.Settings
 		/// </summary>
 		public bool Changed (Graphics other)
 		{
-			bool c = (this.Particles == other.Particles);
-			
-			if (!c)
+			if (this.Particles != other.Particles)
 				return true;
 			
-			c = (this.FramerateUnlocked == other.FramerateUnlocked);
-			
-			if (!c)
+			if (this.FramerateUnlocked != other.FramerateUnlocked)
 				return true;
 			
-			c = (this.Filtering == other.Filtering);
-			
-			if (!c)
+			if (this.Filtering != other.Filtering)
 				return true;
 			
 			return false;

@@ -24,12 +24,12 @@ namespace DorriRio.Scene
 			// The 2D sprite batch is ended so the 3D scene can set its own render state, then
 			// restarted for the remaining UI.
 			Theme.Current.SpriteBatch.End();
-			Viewport viewport2 = new Viewport(viewport);
+			Viewport sceneViewport = new Viewport(viewport);
 			// Without a viewpoint the last camera, initially the default one, is reused; the default
 			// one has no viewport, and so no aspect ratio, until it takes the first one it is drawn in.
-			if (Viewpoint != null) CameraViewpoint = Viewpoint.GetCamera(viewport2, TimeSpan.Zero);
-			else if (CameraViewpoint.AspectRatio == 0) CameraViewpoint = new CameraViewpoint(CameraViewpoint.FOV, viewport2, CameraViewpoint.Near, CameraViewpoint.Far, CameraViewpoint.Camera, CameraViewpoint.Target, CameraViewpoint.Up);
-			Scene.Draw(viewport2, CameraViewpoint);
+			if (Viewpoint != null) CameraViewpoint = Viewpoint.GetCamera(sceneViewport, TimeSpan.Zero);
+			else if (CameraViewpoint.AspectRatio == 0) CameraViewpoint = new CameraViewpoint(CameraViewpoint.FOV, sceneViewport, CameraViewpoint.Near, CameraViewpoint.Far, CameraViewpoint.Camera, CameraViewpoint.Target, CameraViewpoint.Up);
+			Scene.Draw(sceneViewport, CameraViewpoint);
 			Theme.Current.SpriteBatch.Begin();
 		}
 

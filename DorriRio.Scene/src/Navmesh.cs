@@ -227,8 +227,8 @@ namespace DorriRio.Scene
 		{
 			Vector3 worldMarkerCenter = falloff.Falloff.Center;
 			Vector3 projectedMarkerCenter = ProjectOnto(worldMarkerCenter);
-			Vector3 otherTriangleCenter = Constrain(projectedMarkerCenter);
-			bool inside = falloff.Falloff.GetInside(otherTriangleCenter);
+			Vector3 nearestPoint = Constrain(projectedMarkerCenter);
+			bool inside = falloff.Falloff.GetInside(nearestPoint);
 			if (inside)
 				CachedFalloffs.Add(falloff);
 		}

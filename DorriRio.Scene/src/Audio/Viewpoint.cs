@@ -60,13 +60,13 @@ namespace DorriRio.Scene.Audio
         public static void Update(TimeSpan elapsed)
         {
             // first collect viewpoints
-            var vs = new List<Viewpoint>();
+            var liveViewpoints = new List<Viewpoint>();
             for (int i = 0; i < Viewpoints.Count; )
             {
-                var v = Viewpoints[i].Target;
-                if (v != null)
+                var target = Viewpoints[i].Target;
+                if (target != null)
                 {
-                    vs.Add(v as Viewpoint);
+                    liveViewpoints.Add(target as Viewpoint);
                     i++;
                 }
                 else
@@ -74,51 +74,48 @@ namespace DorriRio.Scene.Audio
             }
 
             // reset completion
-            foreach (var vR in vs)
+            foreach (var viewpoint in liveViewpoints)
             {
-                var v = vR.Into;
-                v.AudioCompleted = false;
+                var scene = viewpoint.Into;
+                scene.AudioCompleted = false;
             }
 
             // reset handles
-            foreach (var vR in vs)
+            foreach (var viewpoint in liveViewpoints)
             {
-                var v = vR.Into;
-                if (!v.AudioCompleted)
+                var scene = viewpoint.Into;
+                if (!scene.AudioCompleted)
                 {
-                    foreach (var hR in v.AudioHandles)
+                    foreach (var handle in scene.AudioHandles)
                     {
-                        var h = hR;
-                        h.Reset();
+                        handle.Reset();
                     }
-                    v.AudioCompleted = true;
+                    scene.AudioCompleted = true;
                 }
             }
 
             // calculate handles
-            foreach (var vR in vs)
+            foreach (var viewpoint in liveViewpoints)
             {
-                var v = vR.Into;
-                foreach(var hR in v.AudioHandles)
+                var scene = viewpoint.Into;
+                foreach(var handle in scene.AudioHandles)
                 {
-                    var h = hR;
-                    h.Calculate(vR);
+                    handle.Calculate(viewpoint);
                 }
             }
 
             // apply handles
-            foreach (var vR in vs)
+            foreach (var viewpoint in liveViewpoints)
             {
-                var v = vR.Into;
-                if (v.AudioCompleted)
+                var scene = viewpoint.Into;
+                if (scene.AudioCompleted)
                 {
-                    foreach (var hR in v.AudioHandles)
+                    foreach (var handle in scene.AudioHandles)
                     {
-                        var h = hR;
-                        h.Apply();
+                        handle.Apply();
                     }
 
-                    v.AudioCompleted = false;
+                    scene.AudioCompleted = false;
                 }
             }
         }

@@ -39,10 +39,10 @@ namespace DorriRio.Scene.Entity
 		/// </summary>
 		public virtual IComponent SpawnComponent(Import.Component component)
 		{
-			IComponent outputComponent = Shared.GetObjectFromGame(((Import.Entity)component).ClassName) as IComponent;
+			IComponent outputComponent = Shared.GetObjectFromGame(component.ClassName) as IComponent;
 			if (outputComponent == null)
 			{
-				outputComponent = System.Activator.CreateInstance(System.Type.GetType(((Import.Entity)component).ClassName)) as IComponent;
+				outputComponent = System.Activator.CreateInstance(System.Type.GetType(component.ClassName)) as IComponent;
 			}
 			outputComponent.Setup(this, component);
 			return outputComponent;

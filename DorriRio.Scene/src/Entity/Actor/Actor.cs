@@ -130,7 +130,7 @@ namespace DorriRio.Scene.Entity.Actor
             for (int i = 0; i < 3; i++)
                 LightingChannels[i].Enabled = false;
 
-            DorriRio.Scene.Entity.Marker.Light l;
+            DorriRio.Scene.Entity.Marker.Light light;
             float falloff;
             float luminosity;
 
@@ -141,29 +141,29 @@ namespace DorriRio.Scene.Entity.Actor
                 foreach (var entity in ParentScene.Entities)
                     if (entity is DorriRio.Scene.Entity.Marker.Light)
                     {
-                        l = entity as DorriRio.Scene.Entity.Marker.Light;
-                        falloff = l.GetFalloff().GetFalloff(Transform.Translation);
-                        luminosity = falloff * l.Luminosity;
+                        light = entity as DorriRio.Scene.Entity.Marker.Light;
+                        falloff = light.GetFalloff().GetFalloff(Transform.Translation);
+                        luminosity = falloff * light.Luminosity;
 
                         if (luminosity > 0)
                         {
                             // The first light to reach a channel assigns its values; later ones
                             // add to them.
-                            if (LightingChannels[(int)l.Channel].Enabled)
+                            if (LightingChannels[light.Channel].Enabled)
                             {
                                 // Colour is weighted by falloff times luminosity. For example,
                                 // falloff 0.5 and light luminosity 2 give luminosity 1 and a
                                 // colour weight of 0.5.
-                                LightingChannels[(int)l.Channel].Color += l.Color * falloff * luminosity;
-                                LightingChannels[(int)l.Channel].Normal += l.GetFalloff().GetNormal(Transform.Translation) * luminosity;
-                                LightingChannels[(int)l.Channel].Luminosity += luminosity;
+                                LightingChannels[light.Channel].Color += light.Color * falloff * luminosity;
+                                LightingChannels[light.Channel].Normal += light.GetFalloff().GetNormal(Transform.Translation) * luminosity;
+                                LightingChannels[light.Channel].Luminosity += luminosity;
                             }
                             else
                             {
-                                LightingChannels[(int)l.Channel].Color = l.Color * falloff * luminosity;
-                                LightingChannels[(int)l.Channel].Normal = l.GetFalloff().GetNormal(Transform.Translation) * luminosity;
-                                LightingChannels[(int)l.Channel].Luminosity = luminosity;
-                                LightingChannels[(int)l.Channel].Enabled = true;
+                                LightingChannels[light.Channel].Color = light.Color * falloff * luminosity;
+                                LightingChannels[light.Channel].Normal = light.GetFalloff().GetNormal(Transform.Translation) * luminosity;
+                                LightingChannels[light.Channel].Luminosity = luminosity;
+                                LightingChannels[light.Channel].Enabled = true;
                             }
                         }
                     }
@@ -174,24 +174,24 @@ namespace DorriRio.Scene.Entity.Actor
                 foreach (var cached in InsideTriangle.CachedFalloffs)
                     if (cached is DorriRio.Scene.Entity.Marker.Light)
                     {
-                        l = cached as DorriRio.Scene.Entity.Marker.Light;
+                        light = cached as DorriRio.Scene.Entity.Marker.Light;
                         falloff = cached.Falloff.GetFalloff(Transform.Translation);
-                        luminosity = falloff * l.Luminosity;
+                        luminosity = falloff * light.Luminosity;
 
                         if (luminosity > 0)
                         {
-                            if (LightingChannels[(int)l.Channel].Enabled)
+                            if (LightingChannels[light.Channel].Enabled)
                             {
-                                LightingChannels[(int)l.Channel].Color += l.Color * falloff * luminosity;
-                                LightingChannels[(int)l.Channel].Normal += cached.Falloff.GetNormal(Transform.Translation) * luminosity;
-                                LightingChannels[(int)l.Channel].Luminosity += luminosity;
+                                LightingChannels[light.Channel].Color += light.Color * falloff * luminosity;
+                                LightingChannels[light.Channel].Normal += cached.Falloff.GetNormal(Transform.Translation) * luminosity;
+                                LightingChannels[light.Channel].Luminosity += luminosity;
                             }
                             else
                             {
-                                LightingChannels[(int)l.Channel].Color = l.Color * falloff * luminosity;
-                                LightingChannels[(int)l.Channel].Normal = cached.Falloff.GetNormal(Transform.Translation) * luminosity;
-                                LightingChannels[(int)l.Channel].Luminosity = luminosity;
-                                LightingChannels[(int)l.Channel].Enabled = true;
+                                LightingChannels[light.Channel].Color = light.Color * falloff * luminosity;
+                                LightingChannels[light.Channel].Normal = cached.Falloff.GetNormal(Transform.Translation) * luminosity;
+                                LightingChannels[light.Channel].Luminosity = luminosity;
+                                LightingChannels[light.Channel].Enabled = true;
                             }
                         }
                     }
@@ -212,11 +212,11 @@ namespace DorriRio.Scene.Entity.Actor
         {
             foreach (var mesh in Model.Meshes)
             {
-                foreach (var obj in mesh.Effects)
+                foreach (var effect in mesh.Effects)
                 {
                     // Assumes every mesh effect is a BasicEffect; any other effect type throws
                     // here.
-                    var basic = (BasicEffect)obj;
+                    var basic = (BasicEffect)effect;
 
                     basic.AmbientLightColor = ParentScene.AmbientLight;
 

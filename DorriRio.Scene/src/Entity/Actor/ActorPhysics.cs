@@ -32,10 +32,10 @@ namespace DorriRio.Scene.Entity.Actor
 
             if (this.NavmeshTriangle != null)
             {
-                foreach (var i in this.NavmeshTriangle.CachedFalloffs)
+                foreach (var cached in this.NavmeshTriangle.CachedFalloffs)
                 {
-                    if (i is DorriRio.Scene.Entity.Marker.Attractor)
-                        netInfluence += ConsiderInfluence(i as DorriRio.Scene.Entity.Marker.Attractor);
+                    if (cached is DorriRio.Scene.Entity.Marker.Attractor)
+                        netInfluence += ConsiderInfluence(cached as DorriRio.Scene.Entity.Marker.Attractor);
                 }
             }
 

@@ -19,7 +19,7 @@ namespace DorriRio.Scene.Entity.Actor
 
 			foreach (ModelMesh me in model.Meshes)
 			{
-				Matrix Transformation = absoluteTransformations[model.Bones.IndexOf(me.ParentBone)];
+				Matrix MeshTransformation = absoluteTransformations[model.Bones.IndexOf(me.ParentBone)];
 				foreach (ModelMeshPart mp in me.MeshParts)
 					foreach (VertexElement position in mp.VertexBuffer.VertexDeclaration.GetVertexElements())
 						if (position.VertexElementUsage == VertexElementUsage.Position)
@@ -41,7 +41,7 @@ namespace DorriRio.Scene.Entity.Actor
 									{
 										// The index advances inside this loop, so the continue
 										// statements below still move to the next triangle.
-										screenTriangle[j] = Vector4.Transform(new Vector4(Vectors[Indices[i++] + mp.VertexOffset], 1), Transformation);
+										screenTriangle[j] = Vector4.Transform(new Vector4(Vectors[Indices[i++] + mp.VertexOffset], 1), MeshTransformation);
 										// Dividing by W gives normalized device coordinates
 										// comparable with the mouse position.
 										screenTriangle2D[j] = new Vector2(screenTriangle[j].X, screenTriangle[j].Y) / screenTriangle[j].W;
@@ -57,11 +57,11 @@ namespace DorriRio.Scene.Entity.Actor
 									float dot11 = Vector2.Dot(v1, v1);
 									float dot12 = Vector2.Dot(v1, v0);
 
-									float invert = (dot00 * dot11 - dot01 * dot01);
+									float denominator = (dot00 * dot11 - dot01 * dot01);
 
 									// Barycentric weights of the mouse along the edges to vertices
 									// 2 and 1.
-									Vector2 lengths = new Vector2((dot11 * dot02 - dot01 * dot12) / invert, (dot00 * dot12 - dot01 * dot02) / invert);
+									Vector2 lengths = new Vector2((dot11 * dot02 - dot01 * dot12) / denominator, (dot00 * dot12 - dot01 * dot02) / denominator);
 
 									if (lengths.X < 0) continue;
 									if (lengths.Y < 0) continue;
@@ -69,17 +69,17 @@ namespace DorriRio.Scene.Entity.Actor
 
 									// Depth is interpolated separately in Z and W then divided,
 									// which keeps it correct under perspective.
-									float FoundHitPoint = (screenTriangle[0].Z + (screenTriangle[2].Z - screenTriangle[0].Z) * lengths.X + (screenTriangle[1].Z - screenTriangle[0].Z) * lengths.Y)
+									float FoundDepth = (screenTriangle[0].Z + (screenTriangle[2].Z - screenTriangle[0].Z) * lengths.X + (screenTriangle[1].Z - screenTriangle[0].Z) * lengths.Y)
 										/ (screenTriangle[0].W + (screenTriangle[2].W - screenTriangle[0].W) * lengths.X + (screenTriangle[1].W - screenTriangle[0].W) * lengths.Y);
 
 									// Hits outside the 0..1 depth range are behind the camera or
 									// past the far plane.
-									if (FoundHitPoint < 0) continue;
-									if (FoundHitPoint > 1) continue;
+									if (FoundDepth < 0) continue;
+									if (FoundDepth > 1) continue;
 
-									if (FoundHitPoint < depth)
+									if (FoundDepth < depth)
 									{
-										depth = FoundHitPoint;
+										depth = FoundDepth;
 										Result = true;
 									}
 								}

@@ -30,11 +30,11 @@ namespace DorriRio.Scene.Entity.Marker
 			public Vector3 Up;
 			public float FOV;
 
-			public static CameraData Damp(CameraData start, CameraData end, float damping, TimeSpan elapsed)
+			public static CameraData Damp(CameraData target, CameraData current, float damping, TimeSpan elapsed)
 			{
-				// Returns start at interpolator 1, so a zero elapsed time leaves the first
-				// argument unchanged.
-				return Lerp(start, end, (float)Math.Pow(damping, elapsed.TotalSeconds));
+				// Returns current at interpolator 1, so a zero elapsed time leaves current
+				// unchanged.
+				return Lerp(target, current, (float)Math.Pow(damping, elapsed.TotalSeconds));
 			}
 
 			public static CameraData Lerp(CameraData start, CameraData end, float interpolator)

@@ -83,12 +83,12 @@ namespace DorriRio.Scene.Entity.Marker
 			return 0;
 		}
 
-		public virtual float GetRadiusFromNormal(Vector3 position)
+		public virtual float GetRadiusFromNormal(Vector3 normal)
 		{
 			return 0;
 		}
 
-		public virtual float GetRadiusSquaredFromNormal(Vector3 position)
+		public virtual float GetRadiusSquaredFromNormal(Vector3 normal)
 		{
 			return 0;
 		}

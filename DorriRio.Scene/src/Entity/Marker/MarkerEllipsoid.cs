@@ -120,18 +120,18 @@ namespace DorriRio.Scene.Entity.Marker
 
         public override RaycastResult Raycast(Vector3 end, Vector3 start, Vector3 normal, Vector3 difference, float length)
         {
-            Vector3 difference2 = Center - start;
-            float hypot = Vector3.Dot(normal, difference2);
+            Vector3 toCenter = Center - start;
+            float along = Vector3.Dot(normal, toCenter);
 
             // The far end is checked against the radius facing forward along the ray, the near end
             // against the radius facing back towards the start, the side the ray meets.
-            if (hypot > length - GetRadiusFromNormal(normal))
+            if (along > length - GetRadiusFromNormal(normal))
                 return null;
             float fullRadius = GetRadiusFromNormal(-normal);
-            if (hypot < fullRadius)
+            if (along < fullRadius)
                 return null;
 
-            Vector3 hitPoint = start + normal * hypot;
+            Vector3 hitPoint = start + normal * along;
             Vector3 offset = hitPoint - Center;
             Vector3 offsetNormal = offset.SafeNormalize();
             // The closest approach is scaled by the radius in its own direction, so the fraction
@@ -143,14 +143,14 @@ namespace DorriRio.Scene.Entity.Marker
                 return null;
             fraction = (float)Math.Cos(MathHelper.PiOver2 * fraction);
 
-            hypot -= fraction * fullRadius;
-            hypot /= length;
-            if (hypot > 1.0f)
+            along -= fraction * fullRadius;
+            along /= length;
+            if (along > 1.0f)
                 return null;
 
-            hitPoint = Vector3.Lerp(start, end, hypot);
+            hitPoint = Vector3.Lerp(start, end, along);
 
-            return new RaycastResult(this, hitPoint, (hitPoint - Center).SafeNormalize(), hypot);
+            return new RaycastResult(this, hitPoint, (hitPoint - Center).SafeNormalize(), along);
         }
 	}
 }

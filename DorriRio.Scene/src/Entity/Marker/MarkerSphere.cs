@@ -87,19 +87,18 @@ namespace DorriRio.Scene.Entity.Marker
 
 		public override RaycastResult Raycast(Vector3 end, Vector3 start, Vector3 normal, Vector3 difference, float length)
 		{
-			Vector3 difference2 = Center - start;
-			float hypot = Vector3.Dot(normal, difference2);
+			Vector3 toCenter = Center - start;
+			float along = Vector3.Dot(normal, toCenter);
 
 			// Rejects spheres whose centre projects closer than one radius to either end of the
 			// ray.
-			if (hypot > length - Radius)
+			if (along > length - Radius)
 				return null;
-			if (hypot < Radius)
+			if (along < Radius)
 				return null;
 
-			Vector3 hitPoint = start + normal * hypot;
+			Vector3 hitPoint = start + normal * along;
 			Vector3 offset = hitPoint - Center;
-			Vector3 offsetNormal = offset.SafeNormalize();
 
 			float fraction = offset.Length() / Radius;
 			if (fraction > 1.0f)
@@ -107,14 +106,14 @@ namespace DorriRio.Scene.Entity.Marker
 			// The closest approach is mapped onto a cosine, 1 at the centre and 0 at the rim.
 			fraction = (float)Math.Cos(MathHelper.PiOver2 * fraction);
 
-			hypot -= fraction * Radius;
-			hypot /= length;
-			if (hypot > 1.0f)
+			along -= fraction * Radius;
+			along /= length;
+			if (along > 1.0f)
 				return null;
 
-			hitPoint = Vector3.Lerp(start, end, hypot);
+			hitPoint = Vector3.Lerp(start, end, along);
 
-			return new RaycastResult(this, hitPoint, (hitPoint - Center).SafeNormalize(), hypot);
+			return new RaycastResult(this, hitPoint, (hitPoint - Center).SafeNormalize(), along);
 		}
 	}
 }
